@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// Re-creates the power001 prefab on theLot every 5 seconds, because 50,000,000 ticks of 100 ns
+/// each equal 5 s.
+/// </summary>
+public class AnimTest : MonoBehaviour {
+	private long lastInstantiate;
+	
+	private GameObject lastCrane;
+	
+	public Lot theLot = null;
+	
+	// Use this for initialization
+	void Start () {
+		LoadFab();
+		
+	}
+	
+	void Update()
+	{
+		if (System.DateTime.Now.Ticks - lastInstantiate> 50000000)
+		{
+			LoadFab(); lastInstantiate = System.DateTime.Now.Ticks;
+		}
+	}
+	
+	void LoadFab()
+	{
+		if (lastCrane != null)
+		{
+			DestroyImmediate(lastCrane);
+		}
+		
+		lastCrane = Instantiate(Resources.Load("Prefabs/power001")) as GameObject;;		
+		lastInstantiate = System.DateTime.Now.Ticks;
+		lastCrane.transform.SetParent(theLot.transform,false);
+		lastCrane.transform.localPosition = new Vector3(0,-1,0);
+		
+				
+		lastCrane.name = lastCrane.name.Replace("(Clone)",string.Empty);
+		
+		// Only meshes 8 units tall or more cast shadows.
+		if (lastCrane.GetComponentInChildren<MeshRenderer>().bounds.size.y < 8)
+			lastCrane.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+		else						
+			lastCrane.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
+				
+		Material defMat = Resources.Load("Materials/default") as Material;
+		
+		lastCrane.GetComponentInChildren<MeshRenderer>().sharedMaterial = defMat;
+		
+		
+				
+		Transform[] transforms = lastCrane.GetComponentsInChildren<Transform>(true);
+		foreach (Transform t in transforms) {
+			t.gameObject.layer = LayerMask.NameToLayer("MoneyShot");
+		}
+	}
+}
