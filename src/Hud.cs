@@ -371,7 +371,7 @@ public class Hud : MonoBehaviour {
 	}
 
 	string RateStr() {
-        int keyBonusPercent = Mathf.RoundToInt(Player.keys + Player.keysSpent);
+        int keyBonusPercent = Mathf.RoundToInt((float)(Player.keys + Player.keysSpent));
         return PreSufStr(Player.earnRate * Time.timeScale)
                 + "<color=#6282a3>" + NumSuffix(Player.earnRate * Time.timeScale) + "<size=-6>/秒"
                     + ((keyBonusPercent > 0) ? "<color=#008331FF> <cspace=-1>(+" + keyBonusPercent.ToString("n0") + "%)" : string.Empty);

@@ -112,7 +112,7 @@ public class Lot : MonoBehaviour
 				SetBuilding(toBuild);
 				// The finished building starts sunk by its full height, so the rise branch below
 				// lifts it into place.
-				building.transform.localPosition = new Vector3(0, 0 - building.GetComponentInChildren<MeshRenderer>().bounds.size.y, 0);
+				building.transform.localPosition = new Vector3(0, -1 - building.GetComponentInChildren<MeshRenderer>().bounds.size.y, 0);
 				type = (ZoneType)toBuild["type"];
 				toBuild = null;
 				

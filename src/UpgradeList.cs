@@ -25,7 +25,7 @@ public class UpgradeList : MonoBehaviour {
      /// With epic false, items are listed up to the first item whose "t" is 0. With epic true, only
      /// that item and the ones after it are listed.
      /// </summary>
-     public void Populate(bool epic)
+     public void Populate(bool epic = false)
     {
         
         isEpic = epic;
@@ -70,7 +70,7 @@ public class UpgradeList : MonoBehaviour {
                         // A spacer reads "t" from the item before it, so a spacer must never come
                         // first in UpgradeDefs.items.
                         int t = (int)UpgradeDefs.items[i - 1]["t"];
-                        int t_I = City.popLimits[t];
+                        int t_I = (int)City.popLimits[t];
                         if (lastT == 0)
                         {
                             txt.text = "";

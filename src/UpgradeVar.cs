@@ -1,0 +1,46 @@
+/// <summary>
+/// The stats that upgrades add to. UpgradeDefs keys its sums by the member name, and a name
+/// starting with "Epic" marks an upgrade bought with keys.
+/// </summary>
+public enum UpgradeVar
+{
+	AllLotMult,
+	ResEarnMult,
+	BusEarnMult,
+	ServEarnMult,
+	LargeLotMult,
+	PowerLotMult,
+	PowerEarnAmt,
+	PopEarnAmt,
+	BuildEarnAmt,
+	AddLotLvl,
+	BuildTimeOff,
+	BuildUpgradeMult,
+	ABuild11S,
+	BotSpeedMult,
+	VehicleEarnMult,
+	CarEarnAmt,
+	CarEarnMult,
+	CarGiftMult,
+	PlaneEarnAmt,
+	PlaneEarnMult,
+	PlaneGiftMult,
+	BoatEarnAmt,
+	BoatEarnMult,
+	BoatGiftMult,
+	EpicBankCapMult,
+	EpicCarCoinRate,
+	EpicPowerLotMult,
+	EpicCarCostMult,
+	EpicPlaneCostMult,
+	EpicBoatCostMult,
+	EpicDTAmt,
+	EpicIEMult,
+	EpicLCC,
+	EpicLPC,
+	EpicLBC,
+	EpicKeyBonus,
+	EpicLotCostMult,
+	EpicBuildTimeMult,
+	EpicBuildTimeOff
+}
