@@ -93,6 +93,7 @@ public static class Cities
 
 		var used = new HashSet<(int, int)>();
 		Vector3 min = look, max = look;
+		Lot power = null;
 		foreach (var l in lots)
 		{
 			Vector3 o = Vector3.zero;
@@ -111,7 +112,9 @@ public static class Cities
 			Vector3 half = new Vector3(n * Cell / 2f, 0f, n * Cell / 2f);
 			min = Vector3.Min(min, pos - half);
 			max = Vector3.Max(max, pos + half);
-			Lot(city.transform, l.name, l.type, l.size, pos, cube);
+			Lot made = Lot(city.transform, l.name, l.type, l.size, pos, cube);
+			if (l.type == ZoneType.Power)
+				power = made;
 		}
 
 		Blank.Child(city.transform, "minScroll", false).transform.position = new Vector3(min.x, 0f, min.z);
@@ -145,6 +148,23 @@ public static class Cities
 			p.transform.position = look + up * (lowest - 40f) + right * (-span + 2f * span * k / (points - 1));
 			p.AddComponent<BoatPoint>();
 		}
+		// The sea along the channel: its shared material's colour and gloss cycle.
+		GameObject sea = Model("sea", 1f);
+		sea.transform.SetParent(water, false);
+		sea.transform.position = look + up * (lowest - 40f) - Vector3.up;
+		sea.transform.localScale = new Vector3(2f * span, 0.1f, 60f);
+		sea.transform.rotation = Quaternion.LookRotation(up);
+		sea.GetComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/water");
+		ColorPropertyChange tint = sea.AddComponent<ColorPropertyChange>();
+		tint.propertyName = "_Color";
+		tint.colorValues = new Color[] { new Color(0.2f, 0.5f, 0.8f), new Color(0.1f, 0.4f, 0.7f) };
+		FloatPropertyChange gloss = sea.AddComponent<FloatPropertyChange>();
+		gloss.propertyName = "_Glossiness";
+		gloss.floatValues = new float[] { 0.3f, 0.8f };
+		sea.SetActive(true);
+		// The editor's animation test rig re-creates the power plant model on the power lot.
+		if (Application.isEditor && power != null)
+			Blank.Child(city.transform, "AnimTest", false).AddComponent<AnimTest>().theLot = power;
 		return city;
 	}
 
@@ -161,7 +181,7 @@ public static class Cities
 		zoom = zooms[i];
 	}
 
-	static void Lot(Transform city, string name, ZoneType type, int size, Vector3 pos, Mesh cube)
+	static Lot Lot(Transform city, string name, ZoneType type, int size, Vector3 pos, Mesh cube)
 	{
 		GameObject go = Blank.Child(city, name, false);
 		go.tag = "lot";
@@ -174,6 +194,7 @@ public static class Cities
 		mesh.transform.localScale = new Vector3(size, 1f, size);
 		mesh.AddComponent<MeshFilter>().mesh = cube;
 		mesh.AddComponent<MeshRenderer>();
+		return lot;
 	}
 
 	/// <summary>
@@ -217,6 +238,21 @@ public static class Cities
 		body.transform.SetParent(v.transform, false);
 		body.AddComponent<BoxCollider>().size = kind == "car" ? new Vector3(4f, 3f, 8f) : new Vector3(8f, 4f, 12f);
 		body.SetActive(true);
+		if (kind == "plane")
+		{
+			// The plane's shadow on the ground follows it; a chase camera (off) follows it smoothly.
+			GameObject shadow = Model("shadow", 1f);
+			shadow.transform.SetParent(v.transform, false);
+			shadow.transform.localScale = new Vector3(8f, 0.1f, 12f);
+			shadow.AddComponent<UnityStandardAssets.Utility.FollowTarget>().target = v.transform;
+			shadow.GetComponent<UnityStandardAssets.Utility.FollowTarget>().offset = new Vector3(0f, -199f, 0f);
+			shadow.SetActive(true);
+			GameObject chase = Blank.Child(v.transform, "Chase Camera", false);
+			chase.AddComponent<Camera>().enabled = false;
+			var follow = chase.AddComponent<UnityStandardAssets.Utility.SmoothFollow>();
+			foreach (var f in new (string name, object value)[] { ("target", v.transform), ("distance", 40f), ("height", 15f), ("rotationDamping", 2f), ("heightDamping", 2f) })
+				typeof(UnityStandardAssets.Utility.SmoothFollow).GetField(f.name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(follow, f.value);
+		}
 		return v;
 	}
 

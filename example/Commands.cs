@@ -21,7 +21,7 @@ public class Commands
 
 	public const string Help =
 		"frames N | wait S | tap NAME [N] | press METHOD [N] | drag X1 Y1 X2 Y2 | pinch D1 D2 |\n" +
-		"type TEXT | key escape | pause | resume | show | lots | quit\n";
+		"type TEXT | key escape | pause | resume | show | lots | outbox | obj NAME | url URL | editor TOOL | quit\n";
 
 	public string Run(string line)
 	{
@@ -41,7 +41,7 @@ public class Commands
 				case "frames": Frames(int.Parse(w[1])); break;
 				case "wait": Wait(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "tap": Tap(w[1], w.Length > 2 ? int.Parse(w[2]) : 0, o); break;
-				case "press": Press(w[1], w.Length > 2 ? int.Parse(w[2]) : 0, o); EngineHost.Step(FrameTime); break;
+				case "press": EngineHost.Step(FrameTime, () => Press(w[1], w.Length > 2 ? int.Parse(w[2]) : 0, o)); EngineHost.Step(FrameTime); break;
 				case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 				case "pinch": Pinch(F(w[1]), F(w[2])); break;
 				case "type": TypeText(line.Trim().Length > 4 ? line.Trim().Substring(5) : string.Empty, o); break;
@@ -55,6 +55,10 @@ public class Commands
 				case "resume": Paused = false; EngineHost.SendApplicationPause(false); EngineHost.Step(FrameTime); break;
 				case "show": Show(o); break;
 				case "lots": Lots(o); break;
+				case "obj": Obj(line.Trim().Substring(3).Trim(), o); break;
+				case "url": OpenUrl(w[1], o); break;
+				case "editor": EditorTool(w, o); break;
+				case "outbox": Outbox(o); break;
 				case "quit": Quit = true; break;
 				case "help": o.Append(Help); break;
 				default: o.Append("unknown command; " + Help); break;
@@ -339,6 +343,128 @@ public class Commands
 		string s = Tags.Replace(t.text ?? string.Empty, string.Empty).Replace("\n", " / ").Trim();
 		if (s.Length > 0)
 			o.AppendLine("  " + t.name + ": " + s);
+	}
+
+	/// <summary>The game server's "sent" activation mails, oldest first.</summary>
+	void Outbox(StringBuilder o)
+	{
+		foreach (GameServer.Mail m in GameServer.Outbox())
+			o.AppendLine("to " + m.to + " (" + m.sent.ToString("u") + "): " + m.body);
+	}
+
+	/// <summary>
+	/// A scene object: active, position, rotation, scale, then each component: a camera's zoom and the
+	/// ground point at its screen centre, a behaviour's enabled flag, a renderer's material values, an
+	/// image's or text's colour (and the text), the children.
+	/// </summary>
+	void Obj(string name, StringBuilder o)
+	{
+		GameObject go = EngineHost.AllObjects.Where(g => g.name == name && g.activeInHierarchy).FirstOrDefault()
+			?? EngineHost.AllObjects.Where(g => g.name == name).FirstOrDefault();
+		if (go == null)
+		{
+			o.AppendLine("no object " + name);
+			return;
+		}
+		Transform t = go.transform;
+		o.AppendLine(go.name + (go.activeInHierarchy ? "" : " (inactive)") + ": position " + V(t.position) + ", rotation " + V(t.eulerAngles)
+			+ (t.parent != null ? " (local " + V(t.localEulerAngles) + ")" : string.Empty) + ", scale " + V(t.lossyScale));
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			Camera cam = c as Camera;
+			Behaviour b = c as Behaviour;
+			Renderer r = c as Renderer;
+			Graphic img = c as Graphic;
+			if (cam != null)
+			{
+				Plane ground = new Plane(Vector3.up, Vector3.zero);
+				Ray ray = cam.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+				float d;
+				o.AppendLine("  Camera: size " + cam.orthographicSize.ToString("0.#") + ", culling mask " + cam.cullingMask + (ground.Raycast(ray, out d) ? ", looks at " + V(ray.GetPoint(d)) : string.Empty));
+			}
+			else if (r != null)
+			{
+				string values = string.Empty;
+				if (r.sharedMaterial != null)
+					foreach (var kv in (System.Collections.Generic.Dictionary<string, object>)typeof(Material).GetField("m_Values", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(r.sharedMaterial))
+						values += " " + kv.Key + "=" + (kv.Value is float ? ((float)kv.Value).ToString("0.##") : kv.Value);
+				o.AppendLine("  " + c.GetType().Name + (r.enabled ? "" : " (disabled)") + (r.sharedMaterial != null ? ": " + r.sharedMaterial.name + values : string.Empty));
+			}
+			else if (img != null)
+				o.AppendLine("  " + c.GetType().Name + ": color " + img.color + (img is TMP_Text ? " \"" + ((TMP_Text)img).text + "\"" : string.Empty));
+			else if (b != null)
+				o.AppendLine("  " + c.GetType().Name + (b.enabled ? "" : " (disabled)"));
+		}
+		var kids = new List<string>();
+		foreach (Transform k in t)
+			kids.Add(k.name + (k.gameObject.activeSelf ? "" : " (off)"));
+		if (kids.Count > 0)
+			o.AppendLine("  children: " + string.Join(", ", kids));
+	}
+
+	/// <summary>The app is opened by a link: the native side sends onOpenUrl to the "URLScheme" object, as the engine's SendMessage does; then two frames.</summary>
+	void OpenUrl(string url, StringBuilder o)
+	{
+		GameObject go = EngineHost.AllObjects.FirstOrDefault(g => g.name == "URLScheme");
+		MonoBehaviour target = go == null ? null : go.GetComponents<MonoBehaviour>().FirstOrDefault(mb => mb.GetType().GetMethod("onOpenUrl") != null);
+		if (target == null)
+		{
+			o.AppendLine("no URLScheme object takes onOpenUrl");
+			return;
+		}
+		target.GetType().GetMethod("onOpenUrl").Invoke(target, new object[] { url });
+		// The next frame shows what the link opened.
+		EngineHost.Step(FrameTime);
+		EngineHost.Step(FrameTime);
+		o.AppendLine("opened " + url);
+	}
+
+	/// <summary>
+	/// What the Unity editor's inspector does with the editor tools, which nothing in the game turns
+	/// on (only with --editor), then one frame: `editor automate` sets City.AUTOMATE and its start
+	/// time; `editor record on|off` ticks PrettyCity.recording; `editor shoot` sets the game view
+	/// square and clicks BuildingPhotographer.StartShoot; `editor forcefab LOT FAB` sets the lot's
+	/// ForceFab; `editor zones SIZE` calls City.SetZones(SIZE).
+	/// </summary>
+	void EditorTool(string[] w, StringBuilder o)
+	{
+		if (!Application.isEditor)
+		{
+			o.AppendLine("editor tools need --editor");
+			return;
+		}
+		switch (w[1])
+		{
+			case "automate":
+				City.AUTOSTARTTIME = DateTime.Now;
+				City.AUTOMATE = true;
+				break;
+			case "record":
+				EngineHost.AllObjects.Select(g => g.GetComponent<PrettyCity>()).First(p => p != null).recording = w[2] == "on";
+				break;
+			case "shoot":
+				EngineHost.SetScreen(Screen.width, Screen.width);
+				EngineHost.AllObjects.Select(g => g.GetComponent<BuildingPhotographer>()).First(p => p != null).StartShoot();
+				break;
+			case "forcefab":
+				Lot lot = City.instance.lots.FirstOrDefault(l => l.name == w[2]);
+				if (lot == null)
+					throw new ArgumentException("no lot " + w[2]);
+				lot.ForceFab = w[3];
+				break;
+			case "zones":
+				City.instance.SetZones(int.Parse(w[2]));
+				break;
+			default:
+				throw new ArgumentException("editor automate | record on|off | shoot | forcefab LOT FAB | zones SIZE");
+		}
+		EngineHost.Step(FrameTime);
+		o.AppendLine("editor: " + string.Join(" ", w.Skip(1)));
+	}
+
+	static string V(Vector3 v)
+	{
+		return "(" + v.x.ToString("0.#") + ", " + v.y.ToString("0.#") + ", " + v.z.ToString("0.#") + ")";
 	}
 
 	/// <summary>Each lot: name, size, zone, level and building (while building: what, the crane and the progress bar).</summary>

@@ -52,8 +52,35 @@ public static class Scene
 		GameObject push = Blank.New("Push Notifications", false);
 		push.AddComponent<CrossPlatformPushNotificationController>();
 
-		foreach (GameObject go in new GameObject[] { cam, events, sun, player, nav, Bokeh(), push })
+		GameObject bokeh = Bokeh();
+		foreach (GameObject go in new GameObject[] { cam, events, sun, player, nav, bokeh, push })
 			go.SetActive(true);
+		foreach (GameObject go in Parts(cam, bokeh))
+			go.SetActive(true);
+	}
+
+	/// <summary>
+	/// The scene's smaller parts: the menu blur camera under the main camera (ChildCamera), the
+	/// recording tool (PrettyCity, which switches itself off outside the editor), the thumbnail tool
+	/// (BuildingPhotographer, idle until its inspector button) and the mobile control rig
+	/// (MobileControlRig turns its children on).
+	/// </summary>
+	static GameObject[] Parts(GameObject cam, GameObject bokeh)
+	{
+		GameObject blur = Blank.Child(cam.transform, "Blur Camera", false);
+		blur.AddComponent<Camera>().orthographic = true;
+		blur.AddComponent<Blur>().enabled = false;
+		blur.AddComponent<ChildCamera>().blurEffect = blur.GetComponent<Blur>();
+		GameObject pretty = Blank.New("PrettyCity", false);
+		PrettyCity pc = pretty.AddComponent<PrettyCity>();
+		pc.tiltShift = cam.GetComponent<TiltShift>();
+		pc.bokehCanvas = bokeh;
+		GameObject photographer = Blank.New("Building Photographer", false);
+		photographer.AddComponent<BuildingPhotographer>();
+		GameObject rig = Blank.New("MobileControlRig", true);
+		rig.AddComponent<UnityStandardAssets.CrossPlatformInput.MobileControlRig>();
+		Blank.New("MobileJoystick", true).transform.SetParent(rig.transform, false);
+		return new[] { pretty, photographer, rig };
 	}
 
 	/// <summary>"HUD Canvas": the Hud and one UI object per field, named as the scene names the ones Hud finds by path.</summary>
@@ -129,6 +156,8 @@ public static class Scene
 			d.GetComponent<DialogController>().bgButton.AddComponent<Animator>();
 			d.GetComponent<DialogController>().panel.AddComponent<Animator>();
 			d.GetComponent<DialogController>().panel.AddComponent<CanvasGroup>();
+			// The model a dialog shows turns on its holder.
+			d.GetComponent<DialogController>().modelHolder.AddComponent<SpinY>().rotationSpeed = 30f;
 			Blank.Move(d, "leftButtonObj", "leftButtonLabel");
 			Blank.Move(d, "rightButtonObj", "rightButtonLabel");
 			Blank.Listen(d, "leftButtonObj", "LeftButtonTapped");
@@ -229,8 +258,8 @@ public static class Scene
 		Prefab("BuildingListItemFab", BuildingListItemFab);
 
 		Prefab("progress", () => Blank.Make("progress", typeof(Progress), false));
-		Prefab("coin", () => Cities.Model("coin", 4f));
-		Prefab("bux", () => Cities.Model("bux", 4f));
+		Prefab("coin", () => Coin("coin"));
+		Prefab("bux", () => Coin("bux"));
 
 		var vehicles = new HashSet<string>();
 		foreach (DSO d in CarDefs.infos)
@@ -252,6 +281,26 @@ public static class Scene
 			int l = lvl;
 			Prefab("city" + l, () => Cities.Build(l));
 		}
+	}
+
+	/// <summary>A coin or bux over a vehicle: the vehicle turns the root, the model bobs between two points (Bounce).</summary>
+	static GameObject Coin(string name)
+	{
+		GameObject coin = Blank.New(name, false);
+		Transform a = Blank.Child(coin.transform, "PointA", false).transform;
+		Transform b = Blank.Child(coin.transform, "PointB", false).transform;
+		b.localPosition = new Vector3(0f, 2f, 0f);
+		// The points are inactive markers: Boat.SpawnCoin turns off a boat with more than 4 active transforms.
+		a.gameObject.SetActive(false);
+		b.gameObject.SetActive(false);
+		GameObject model = Cities.Model(name + " model", 4f);
+		model.transform.SetParent(coin.transform, false);
+		Bounce bounce = model.AddComponent<Bounce>();
+		bounce.PointA = a;
+		bounce.PointB = b;
+		bounce.speed = 4f;
+		model.SetActive(true);
+		return coin;
 	}
 
 	static void Prefab(string name, Func<GameObject> factory)

@@ -106,8 +106,9 @@ public class BokehCanvas : MonoBehaviour {
       HandleDoneButton();
     }
 
-    // Refreshed every frame because touch camera movement can also change the tilt.
-    rotateGO.GetComponentInChildren<TextMeshProUGUI>().text = Mathf.RoundToInt(Camera.main.transform.eulerAngles.x).ToString();
+    // Refreshed every frame because touch camera movement can also change the tilt (the
+    // shutter hides rotateGO until the shot is taken).
+    rotateGO.GetComponentInChildren<TextMeshProUGUI>(true).text = Mathf.RoundToInt(Camera.main.transform.eulerAngles.x).ToString();
   }
 
   public void HandleDoneButton() {

@@ -58,7 +58,7 @@ public class CarList : MonoBehaviour
 	public void CloseTapped()
 	{
 		Hud.instance.showingMenu = null;
-		Hud.instance.HideButtons();
+		Hud.instance.HideButtons(false);
 		base.gameObject.SetActive(value: false);
 		// Tutorial advances only from step 4, and only if a car was bought since this screen
 		// started.

@@ -44,6 +44,7 @@ public class Lot : MonoBehaviour
 	private double eBase = 0;
 	private double eB1 = 0;
 	private int lll = 0;
+	private bool llb = false;
 	
 	private static Material defMat;
 	
@@ -112,7 +113,7 @@ public class Lot : MonoBehaviour
 				SetBuilding(toBuild);
 				// The finished building starts sunk by its full height, so the rise branch below
 				// lifts it into place.
-				building.transform.localPosition = new Vector3(0, -1 - building.GetComponentInChildren<MeshRenderer>().bounds.size.y, 0);
+				building.transform.localPosition = new Vector3(0, 0 - building.GetComponentInChildren<MeshRenderer>().bounds.size.y, 0);
 				type = (ZoneType)toBuild["type"];
 				toBuild = null;
 				
@@ -195,13 +196,14 @@ public class Lot : MonoBehaviour
 	public double EarningsForSeconds (float seconds) {
 		if (IsEmpty() || IsSpecial()) { return 0; };
 
-		// eB1 is cached per effective level and recomputed only when that level changes. Example:
+		// eB1 is cached per effective level and recomputed when that level or isBuilding changes. Example:
 		// level 4, size 32, not building gives 5*4 + 4^1.85 ≈ 33 per second. Any size other than
 		// 32 is multiplied by 4.
-		if (lotLvl != lll)
+		if (lotLvl != lll || isBuilding() != llb)
 		{
             eB1 = (5 * ((!isBuilding() ? lotLvl : lotLvl - 1)) + Mathf.Pow(lotLvl, 1.85f)) * (lotSize == 32 ? 1 : 4);
             lll = lotLvl;
+            llb = isBuilding();
 		}
 		
 		eBase = eB1 * seconds;

@@ -21,27 +21,27 @@ public class NBSync : MonoBehaviour {
 	static string _socialKey = "NBSync_socialID";
 	
 	static NBSync _instance;
-	static List<Action> _pending = new List<Action>();
+	static List<KeyValuePair<int, Action>> _pending = new List<KeyValuePair<int, Action>>();
 	
 	public static void Init() {
 		SignalNewSave = null;
 		_pending.Clear();
 	}
 	
-	// Runs an answer on a later frame.
+	// Runs an answer on a later frame than the one that asked, after that frame's new objects have started.
 	internal static void Later(Action answer) {
 		if(_instance == null) {
 			GameObject go = new GameObject("NBSync");
 			DontDestroyOnLoad(go);
 			_instance = go.AddComponent<NBSync>();
 		}
-		_pending.Add(answer);
+		_pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
 	}
 	
 	// One at a time, so that a failing callback leaves the others for the next frame.
 	void Update() {
-		for(int n = _pending.Count; n > 0 && _pending.Count > 0; n--) {
-			Action answer = _pending[0];
+		for(int n = _pending.Count; n > 0 && _pending.Count > 0 && _pending[0].Key < Time.frameCount; n--) {
+			Action answer = _pending[0].Value;
 			_pending.RemoveAt(0);
 			answer();
 		}

@@ -153,7 +153,7 @@ public class UpgradeList : MonoBehaviour {
     {
 
         Hud.instance.showingMenu = null;
-        Hud.instance.HideButtons();
+        Hud.instance.HideButtons(false);
         gameObject.SetActive(false);
         // The tutorial moves past step 3 only when the list closes after an upgrade was made.
         if (Player.tutStep == 3 && upgradeMade)

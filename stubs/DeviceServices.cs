@@ -1,12 +1,17 @@
 // Stand-in for the device's outside services: the ad network, the app store, the platform's
 // sign-in/achievements service, the notification centre and the share sheet. Plain and
-// in-process, no network: each keeps what it was asked, so that a run or a test can read it back.
+// in-process, no network: each keeps what it was asked, so that a run or a test can read it back,
+// and says what it kept on stderr (Debug.Log), so that a run shows it.
 using System;
 using System.Collections.Generic;
 
 namespace Device {
 	// The video ad network: a cached video "plays" at once, shows nothing and reports finished.
 	public static class AdNetwork {
+		// Fields left at their defaults get no initializer, so a re-run type initializer (a fresh
+		// game in a test) would keep them: it starts from Reset instead, as do the services below.
+		static AdNetwork() { Reset(); }
+		
 		public static bool initialized;
 		public static bool ready;           // a video is cached
 		public static int cacheRequests;    // how often a video was requested
@@ -31,6 +36,7 @@ namespace Device {
 			}
 			ready = false;
 			videosShown++;
+			UnityEngine.Debug.Log("AdNetwork: video " + videosShown + " played to the end");
 			onResult(true);
 		}
 		
@@ -42,6 +48,8 @@ namespace Device {
 	
 	// The app store: knows its products' prices and answers every purchase UNPAID.
 	public static class AppStore {
+		static AppStore() { Reset(); }
+		
 		// Test-only: lets a test's own call make the store pay. Nothing in src/ or example/ sets it.
 		public static bool testPays;
 		
@@ -68,6 +76,7 @@ namespace Device {
 		public static bool Purchase(string productId) {
 			bool paid = testPays && prices.ContainsKey(productId);
 			purchases.Add(productId + (paid ? " paid" : " unpaid"));
+			UnityEngine.Debug.Log("AppStore: " + productId + (paid ? " paid" : " unpaid"));
 			return paid;
 		}
 		
@@ -87,6 +96,8 @@ namespace Device {
 	// The platform's sign-in, achievements, events and leaderboards. It answers sign-in as
 	// signInAnswer says (signed out by default) and keeps reports only from a signed-in player.
 	public static class GameCenter {
+		static GameCenter() { Reset(); }
+		
 		public static bool signInAnswer = false;
 		public static string userId = "G1000001";  // the platform's id of the signed-in player
 		public static bool signedIn;
@@ -107,6 +118,7 @@ namespace Device {
 				return false;
 			if(!achievements.ContainsKey(id) || achievements[id] < progress)
 				achievements[id] = progress;
+			UnityEngine.Debug.Log("GameCenter: achievement " + id + " " + achievements[id]);
 			return true;
 		}
 		
@@ -116,6 +128,7 @@ namespace Device {
 			long cur;
 			events.TryGetValue(id, out cur);
 			events[id] = cur + steps;
+			UnityEngine.Debug.Log("GameCenter: event " + id + " " + events[id]);
 			return true;
 		}
 		
@@ -124,6 +137,7 @@ namespace Device {
 				return false;
 			if(!scores.ContainsKey(board) || scores[board] < score)
 				scores[board] = score;
+			UnityEngine.Debug.Log("GameCenter: score " + board + " " + scores[board]);
 			return true;
 		}
 		
@@ -148,6 +162,8 @@ namespace Device {
 	
 	// The device's notification centre: keeps the scheduled local notifications.
 	public static class NotificationCenter {
+		static NotificationCenter() { Reset(); }
+		
 		public static bool registered;
 		public static List<LocalNotification> scheduled = new List<LocalNotification>();
 		
@@ -157,10 +173,12 @@ namespace Device {
 		
 		public static void Schedule(DateTime fireDate, string title, string body, string appName, int badge) {
 			scheduled.Add(new LocalNotification { fireDate = fireDate, title = title, body = body, appName = appName, badge = badge });
+			UnityEngine.Debug.Log("NotificationCenter: scheduled \"" + title + "\" at " + fireDate.ToString("u") + " (" + scheduled.Count + " scheduled)");
 		}
 		
 		public static void CancelAll() {
 			scheduled.Clear();
+			UnityEngine.Debug.Log("NotificationCenter: cancelled all (0 scheduled)");
 		}
 		
 		public static void Reset() {
@@ -179,6 +197,7 @@ namespace Device {
 		
 		public static void Share(string text, string imagePath) {
 			shared.Add(new SharedItem { text = text, imagePath = imagePath });
+			UnityEngine.Debug.Log("ShareSheet: \"" + text + "\" " + imagePath);
 		}
 		
 		public static void Reset() {

@@ -53,13 +53,18 @@ namespace UnityEngine
 		/// <summary>Nothing is held that could be freed.</summary>
 		public static void UnloadUnusedAssets() { }
 
-		/// <summary>Missing art: a root with one child holding a unit-cube MeshFilter and a MeshRenderer, built inactive.</summary>
+		/// <summary>
+		/// Missing art: a root with one child holding a unit-cube MeshFilter and a MeshRenderer, built inactive.
+		/// The child stands two units tall, as any building is taller than the one unit it rests below the lot
+		/// (Lot sinks a finished building by its height and lifts it while it is below -1).
+		/// </summary>
 		static GameObject BlankModel(string name) {
 			var root = new GameObject(name);
 			root.SetActiveSilently(false);
 			var model = new GameObject(name + " model", typeof(MeshFilter), typeof(MeshRenderer));
 			model.GetComponent<MeshFilter>().sharedMesh = Mesh.UnitCube();
 			model.transform.SetParent(root.transform, false);
+			model.transform.localScale = new Vector3(1, 2, 1);
 			return root;
 		}
 	}
@@ -142,10 +147,10 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key) { s_NextKeys.Add(key); }
 
 		/// <summary>
-		/// One frame: time advances, this frame's input applies, then Start (once), Update, coroutines,
+		/// One frame: time advances, this frame's input applies, then Start (once), the events (a button tap), Update, coroutines,
 		/// LateUpdate, end-of-frame coroutines, deferred Destroy; then the one-frame input is cleared.
 		/// </summary>
-		public static void Step(float dt) {
+		public static void Step(float dt, Action events = null) {
 			if (Time.captureFramerate > 0) dt = 1f / Time.captureFramerate;
 			Time.frameCount++;
 			Time.unscaledDeltaTime = dt;
@@ -163,6 +168,8 @@ namespace UnityEngine
 					Messages.Send(mb, "Start");
 				}
 			}
+			// The event system's part of the frame (a button tap): after every Start, before Update.
+			if (events != null) events();
 			foreach (MonoBehaviour mb in Messages.Live())
 				if (mb.m_Started && Messages.Runs(mb)) Messages.Send(mb, "Update");
 			RunCoroutines(false);

@@ -106,6 +106,7 @@ namespace UnityEngine
 				}
 			}
 			clone.name = srcGo.name + "(Clone)";
+			foreach (MonoBehaviour mb in clone.GetComponentsInChildren<MonoBehaviour>(true)) EmptyLists(mb);
 			place(clone);
 			clone.SetActive(active);
 			if (original is GameObject) return clone;
@@ -152,6 +153,17 @@ namespace UnityEngine
 			for (int i = 0; i < a.m_Components.Count && i < b.m_Components.Count; i++) map[a.m_Components[i]] = b.m_Components[i];
 			for (int i = 0; i < a.transform.childCount && i < b.transform.childCount; i++)
 				MapByStructure(a.transform.GetChild(i).gameObject, b.transform.GetChild(i).gameObject, map);
+		}
+
+		// As the serializer leaves an instantiated script: a serialized array or List field is never null.
+		static void EmptyLists(MonoBehaviour c) {
+			for (Type ty = c.GetType(); ty != typeof(MonoBehaviour); ty = ty.BaseType) {
+				foreach (FieldInfo f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.GetValue(c) != null || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+					if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
+			}
 		}
 
 		/// <summary>References into the cloned hierarchy point at the copies; containers are copied.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the OneSignal push SDK (1.x API): Init records that push started and keeps the
-// handler; no device registration, no notifications arrive unless the host delivers one.
+// handler (and says so on stderr); no device registration, no notifications arrive unless the host delivers one.
 using System.Collections.Generic;
 
 public class OneSignal
@@ -17,5 +17,6 @@ public class OneSignal
 		OneSignal.googleProjectNumber = googleProjectNumber;
 		notificationDelegate = inNotificationDelegate;
 		started = true;
+		UnityEngine.Debug.Log("OneSignal: started");
 	}
 }

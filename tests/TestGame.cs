@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -39,7 +40,21 @@ public class TestGame
 	{
 		foreach (Assembly a in new[] { typeof(Player).Assembly, typeof(EngineHost).Assembly })
 			foreach (Type t in a.GetTypes())
-				if (t.TypeInitializer != null && !t.ContainsGenericParameters)
-					t.TypeInitializer.Invoke(null, null);
+				if (!t.ContainsGenericParameters)
+				{
+					// The compiler leaves out initializers to a default value (`= 0`, `= null`): clear every field first.
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+					// ConstructorInfo.Invoke does not run a type initializer again, a call to it does.
+					if (t.TypeInitializer != null)
+					{
+						var run = new DynamicMethod("reset", null, Type.EmptyTypes, t.Module, true);
+						ILGenerator il = run.GetILGenerator();
+						il.Emit(OpCodes.Call, t.TypeInitializer);
+						il.Emit(OpCodes.Ret);
+						run.Invoke(null, null);
+					}
+				}
 	}
 }
