@@ -174,7 +174,7 @@ public class MainMenu : MonoBehaviour {
 	public void CloseTapped() {
 		Debug.Log("CloseTapped()");
 		Hud.instance.showingMenu = null;
-		Hud.instance.HideButtons();
+		Hud.instance.HideButtons(false);
 		// This path serves the back key and the shop buttons, so every exit clears Hud.showingMenu
 		// before the menu is destroyed.
 		Destroy(gameObject);

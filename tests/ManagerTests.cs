@@ -36,6 +36,8 @@ public class ManagerTests
 		}
 		Assert.True(NBSoundManager.isMusicMuted && NBSoundManager.isSFXMuted && NBAdManager.adsDisabled && NBNotificationManager.notesDisabled);
 		Assert.Equal(LightShadows.None, GameObject.Find("Sun").GetComponent<Light>().shadows);
+		again.Run("press CloseTapped");
+		Assert.True(Hud.instance.menuButton.gameObject.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
