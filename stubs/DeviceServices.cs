@@ -199,9 +199,5 @@ namespace Device {
 			shared.Add(new SharedItem { text = text, imagePath = imagePath });
 			UnityEngine.Debug.Log("ShareSheet: \"" + text + "\" " + imagePath);
 		}
-		
-		public static void Reset() {
-			shared.Clear();
-		}
 	}
 }

@@ -10,13 +10,11 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Func<GameObject>> s_Prefabs = new Dictionary<string, Func<GameObject>>();
-		internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
 		internal static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
 
-		/// <summary>A registered asset, or the prefab registered under path, else a blank model prefab.</summary>
+		/// <summary>The prefab registered under path, else a blank model prefab.</summary>
 		public static Object Load(string path) {
 			Object a;
-			if (s_Assets.TryGetValue(path, out a)) return a;
 			if (s_Loaded.TryGetValue(path, out a)) return a;
 			Func<GameObject> factory;
 			if (!s_Prefabs.TryGetValue(path, out factory)) {
@@ -31,12 +29,11 @@ namespace UnityEngine
 			return prefab;
 		}
 
-		/// <summary>As Load(path) for GameObject; for other types the registered asset, else an empty one named after the path.</summary>
+		/// <summary>As Load(path) for GameObject; for other types an empty one named after the path.</summary>
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance) {
 			if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object)) return Load(path);
 			Object a;
-			if (s_Assets.TryGetValue(path, out a) && systemTypeInstance.IsInstanceOfType(a)) return a;
 			string key = path + "\n" + systemTypeInstance.FullName;
 			if (s_Loaded.TryGetValue(key, out a)) return a;
 			if (typeof(Component).IsAssignableFrom(systemTypeInstance))
@@ -95,7 +92,6 @@ namespace UnityEngine
 			Scene.coroutines.Clear();
 			Scene.colliders.Clear();
 			Resources.s_Prefabs.Clear();
-			Resources.s_Assets.Clear();
 			Resources.s_Loaded.Clear();
 			s_NextTouches = null;
 			s_NextKeys.Clear();
@@ -132,7 +128,6 @@ namespace UnityEngine
 
 		/// <summary>Resources.Load(path) gives a prefab; each Instantiate of it calls factory for a new root built inactive.</summary>
 		public static void RegisterPrefab(string path, Func<GameObject> factory) { Resources.s_Prefabs[path] = factory; Resources.s_Loaded.Remove(path); }
-		public static void RegisterAsset(string path, Object asset) { Resources.s_Assets[path] = asset; }
 
 		/// <summary>Touches that Input reports during the next Step only.</summary>
 		public static void SetTouches(params Touch[] touches) { s_NextTouches = touches; }

@@ -55,7 +55,6 @@ namespace UnityEngine
 		}
 
 		public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
 			return Clone(original, (GameObject go) => {
 				if (parent != null) go.transform.SetParent(parent, instantiateInWorldSpace);
@@ -70,11 +69,6 @@ namespace UnityEngine
 				go.transform.position = position;
 				go.transform.rotation = rotation;
 			});
-		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			return (T)Instantiate((Object)original, position, rotation);
 		}
 
 		/// <summary>
@@ -259,8 +253,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public void SetActive(bool value) {
 			if (m_ActiveSelf == value) return;
 			bool was = activeInHierarchy;
@@ -370,18 +362,13 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.m_Transform; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		internal override string GetName() { return m_GameObject == null ? base.GetName() : m_GameObject.name; }
 		internal override void SetName(string value) { if (m_GameObject == null) base.SetName(value); else m_GameObject.name = value; }
 
-		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		internal virtual void OnAdded() { }
@@ -444,10 +431,6 @@ namespace UnityEngine
 			Scene.coroutines.Add(co);
 			co.Advance();
 			return co;
-		}
-		public Coroutine StartCoroutine(string methodName) {
-			MethodInfo m = Messages.Find(GetType(), methodName);
-			return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 		public void StopAllCoroutines() {
 			foreach (Coroutine c in Scene.coroutines.ToArray()) if (c.m_Owner == this) c.Stop();
@@ -630,8 +613,6 @@ namespace UnityEngine.Events
 		List<UnityAction> m_Calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in m_Calls.ToArray()) a(); }
 
 		internal override UnityEventBase CloneFor(Dictionary<Object, Object> map) {

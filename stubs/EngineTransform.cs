@@ -62,9 +62,7 @@ namespace UnityEngine
 		}
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo) { Rotate(Quaternion.Euler(eulers), relativeTo); }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		void Rotate(Quaternion q, Space relativeTo) {
@@ -72,13 +70,11 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 		/// <summary>Re-parents; with worldPositionStays the world pose is kept, else the local one. Activation follows the new parent.</summary>
 		public void SetParent(Transform p, bool worldPositionStays) {
 			if (p == this || (p != null && p.IsChildOf(this))) return;

@@ -68,8 +68,6 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData : AbstractEventData
 	{
-		public BaseEventData(EventSystem eventSystem) {
-		}
 	}
 
 	public class PointerEventData : BaseEventData
@@ -77,9 +75,6 @@ namespace UnityEngine.EventSystems
 		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 
 		public InputButton button;
-
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) {
-		}
 	}
 
 	public interface IEventSystemHandler
@@ -88,6 +83,5 @@ namespace UnityEngine.EventSystems
 
 	public interface IPointerClickHandler : IEventSystemHandler
 	{
-		void OnPointerClick(PointerEventData eventData);
 	}
 }
