@@ -11,18 +11,10 @@ public class ManagerTests
 {
 	static readonly string[] Settings = { "音乐", "音效", "视频请求", "提示", "拟真", "阴影" };
 
-	/// <summary>A fresh game with the two tutorial pages closed.</summary>
-	static TestGame Fresh()
-	{
-		var game = new TestGame();
-		game.Run("press CloseTapped", "press CloseTapped");
-		return game;
-	}
-
 	[Fact]
 	public void MainMenuSettingsFlipAndSurviveRestart()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		string before = game.Run("press MenuButtonTapped", "show");
 		string after = game.Run("press HandleMusicBtn", "press HandleSFXBtn", "press HandleVideoBtn", "press HandleNoteBtn",
 			"press HandleImmersiveBtn", "press HandleShadowsBtn", "show");
@@ -44,7 +36,7 @@ public class ManagerTests
 	[Fact]
 	public void MainMenuShowsCreditsAndOpensBuildingsAndShop()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		Assert.Contains("VelreBex 致谢", game.Run("press MenuButtonTapped", "press HandleThanksBtn", "show"));
 		game.Run("press RightButtonTapped", "frames 30", "press BuildingsTapped");
 		Assert.NotNull(Hud.instance.showingMenu.GetComponent<BuildingShop>());
@@ -56,7 +48,7 @@ public class ManagerTests
 	[Fact]
 	public void DoubleTimeFromVideoRunsAndExpires()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		int videos = AdNetwork.videosShown;
 		string shown = game.Run("press BoostsButtonTapped", "press DoubleTimeTapped", "show");
 		Assert.Equal(videos + 1, AdNetwork.videosShown);
@@ -76,7 +68,7 @@ public class ManagerTests
 	[Fact]
 	public void FastForwardPaysTenMinutesForFiftyBux()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		// The building lands and the tutorial's next page opens; it is closed first.
 		game.Run("wait 1", "tap Lot_1", "press BuildResidentialTapped", "wait 4", "press CloseTapped");
 		Player.bux = 60;
@@ -97,7 +89,7 @@ public class ManagerTests
 	[Fact]
 	public void BuxShopShowsStorePricesAndUnpaidBuysGiveNothing()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		string shown = game.Run("press BuxButtonTapped", "show");
 		foreach (string p in new[] { "bux_small", "bux_med", "bux_large" })
 			Assert.Contains(AppStore.prices[p], shown);
@@ -114,7 +106,7 @@ public class ManagerTests
 	[Fact]
 	public void PaidStoreCreditsBuxAndPiggyBankPaysOut()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		game.Run("press BuxButtonTapped");
 		Player.bux = 0;
 		Player.pig = 2500;
@@ -141,7 +133,7 @@ public class ManagerTests
 	[InlineData(true, 1)]
 	public void AwayEarningsDoubledByVideo(bool videoOffersOff, int paidTimes)
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		game.Run("wait 1", "tap Lot_1", "press BuildResidentialTapped", "wait 3", "pause");
 		var gs = JsonConvert.DeserializeObject<GameState>(PlayerPrefs.GetString(Player.SaveKey));
 		gs.cLastEarnTime -= TimeSpan.FromMinutes(5).Ticks;
@@ -176,7 +168,7 @@ public class ManagerTests
 	[Fact]
 	public void DisabledNotificationsScheduleNothing()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		game.Run("press MenuButtonTapped", "press HandleNoteBtn", "press CloseTapped", "pause");
 		Assert.Empty(NotificationCenter.scheduled);
 	}
@@ -184,7 +176,7 @@ public class ManagerTests
 	[Fact]
 	public void CityThreeAndCarCoinReachThePlatform()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		GameCenter.signInAnswer = true;   // the player signs in; the next city's start asks again
 		City.popLimits[0] = 0;
 		game.Run("press LevelButtonTapped", "press RightButtonTapped", "press CloseTapped");
@@ -207,7 +199,7 @@ public class ManagerTests
 	[Fact]
 	public void MutedChannelsPlayNothing()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		Func<string, bool> music = n => n.StartsWith("Music/");
 		Assert.Single(EngineHost.AudioLog, n => music(n));
 		Assert.Contains("Sounds/关闭", EngineHost.AudioLog);

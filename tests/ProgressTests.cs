@@ -8,14 +8,6 @@ using Xunit;
 // Issue 7, jobs 5, 6, 7 and 9: missions, next city, prestige, tutorial.
 public class ProgressTests
 {
-	/// <summary>A fresh game with the tutorial's first two steps closed (step 1 stays current).</summary>
-	static TestGame Fresh()
-	{
-		var game = new TestGame();
-		game.Run("press CloseTapped", "press CloseTapped");
-		return game;
-	}
-
 	/// <summary>Buys and zones a lot through its focus, then lets the construction finish.</summary>
 	static void BuyLot(TestGame game, string name)
 	{
@@ -44,7 +36,7 @@ public class ProgressTests
 	[Fact]
 	public void MissionProgressMovesWithCarsAndCollectPaysAndMovesOn()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		string shown = game.Run("press MissionsButtonTapped", "show");
 		Assert.Contains("新车味儿", shown);
 		Assert.Contains("collectBtnTitle: 0/2", shown);
@@ -71,7 +63,7 @@ public class ProgressTests
 	[Fact]
 	public void MissionProgressCountsBuildsOnlyRisesAndIsMetAtNeed()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		BuyLot(game, "Lot_1");
 		game.Run("press CloseTapped");       // the tutorial's build step
 		MissionDefs.FindCurMission("bc1");   // build 50 buildings
@@ -93,7 +85,7 @@ public class ProgressTests
 	[Fact]
 	public void CollectIsRefusedBelowNeedAndPaysTenPerPosition()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		string said = game.Run("press MissionsButtonTapped", "press CollectTapped");
 		Assert.Contains("not interactable", said);
 		Assert.Equal(0, Player.bux);
@@ -113,7 +105,7 @@ public class ProgressTests
 	[Fact]
 	public void LastMissionClosesThePanelAndAllDoneShowsTheDialog()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		foreach (DSO m in MissionDefs.items.Take(MissionDefs.items.Count - 1))
 			MissionDefs.completed[(string)m["id"]] = 1;
 		MissionDefs.FindCurMission();
@@ -137,7 +129,7 @@ public class ProgressTests
 	[Fact]
 	public void NextCityNeedsThePopulationThenLoadsCityTwo()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		BuyLot(game, "Lot_1");
 		game.Run("press CloseTapped");
 		string shown = game.Run("press LevelButtonTapped", "show");
@@ -178,7 +170,7 @@ public class ProgressTests
 	[Fact]
 	public void CancelKeepsTheCityAndTheLastCityOffersPrestigeInstead()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		City.popLimits[0] = 0;
 		game.Run("press LevelButtonTapped", "press LeftButtonTapped", "frames 6");
 		Assert.Equal(1, Player.cityLvl);
@@ -200,7 +192,7 @@ public class ProgressTests
 	[Fact]
 	public void PrestigeCollectsKeysBackToCityOne()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		Player.cityLvl = 2;
 		City.instance.Advance();
 		game.Run("frames 1", "press CloseTapped");
@@ -232,7 +224,7 @@ public class ProgressTests
 	[InlineData(4, 2000, 0.5, 31)]  // the epic bonus, rounded down
 	public void KeysEarnedFollowCitiesAndShareOfLimit(int city, double limit, double epic, int keys)
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		BuyLot(game, "Lot_1");
 		Player.cityLvl = city;
 		City.popLimits[city - 1] = limit;
@@ -243,7 +235,7 @@ public class ProgressTests
 	[Fact]
 	public void EachKeyAddsOnePercentAndCancelKeepsThem()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		BuyLot(game, "Lot_1");
 		game.Run("press CloseTapped", "frames 5");
 		double before = Player.earnRate;
@@ -305,7 +297,7 @@ public class ProgressTests
 	[Fact]
 	public void TutorialWaitsForItsEventAndEndsPastCityOne()
 	{
-		var game = Fresh();
+		var game = TestGame.PastTutorialPages();
 		Player.tutStep = 3;
 		game.Run("press UpgradesButtonTapped", "press CloseTapped");
 		Assert.Equal(3, Player.tutStep);   // closed without an upgrade

@@ -11,8 +11,7 @@ public class SceneTests
 {
 	static TestGame Started(bool editor = false)
 	{
-		var game = new TestGame(null, editor);
-		game.Run("press CloseTapped", "press CloseTapped");
+		var game = TestGame.PastTutorialPages(editor);
 		Hud.instance.lastToggleTicks = 0;
 		return game;
 	}

@@ -27,7 +27,7 @@ public class StartTests
 	[Fact]
 	public void LotPriceRisesWithOwnedLots()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Lot lot = City.instance.lots.First(l => !l.IsSpecial() && l.type == ZoneType.None);
 		double first = City.LotPurchasePrice(lot);
 		Assert.Equal(2000, first, 0);
@@ -42,7 +42,7 @@ public class StartTests
 	[Fact]
 	public void TapEmptyLotAndZoneItTakesThePrice()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Lot lot = FindLot("Lot_1");
 		double price = City.LotPurchasePrice(lot);
 		Hud.instance.lastToggleTicks = 0;
@@ -62,7 +62,7 @@ public class StartTests
 	[Fact]
 	public void TooFewCoinsLeavesTheBuyButtonsDead()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Lot lot = FindLot("Lot_1");
 		Player.coins = City.LotPurchasePrice(lot) - 1;
 		Hud.instance.lastToggleTicks = 0;
@@ -84,7 +84,7 @@ public class StartTests
 	[Fact]
 	public void BulkBuyOnlyOnceTheTutorialIsOver()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Hud.instance.lastToggleTicks = 0;
 		game.Run("tap Lot_1");
 		Assert.Contains("bulkButton is hidden", game.Run("press BulkButtonTapped"));
@@ -107,7 +107,7 @@ public class StartTests
 	[Fact]
 	public void FramesRaiseCoinsByTheShownRate()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Buy(game, "Lot_1");
 		Finish(game, FindLot("Lot_1"));
 		game.Run("press CloseTapped", "frames 5");
@@ -121,7 +121,7 @@ public class StartTests
 	[Fact]
 	public void SaveNeedsThreeSecondsAwakeAndATap()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Buy(game, "Lot_1");
 		Assert.True(Player.taps > 0);
 		Player.Save();
@@ -138,7 +138,7 @@ public class StartTests
 	[Fact]
 	public void PauseSavesAndRestartReloadsTheSameGame()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Buy(game, "Lot_1");
 		Finish(game, FindLot("Lot_1"));
 		game.Run("press CloseTapped", "press BuildButtonTapped");
@@ -164,7 +164,7 @@ public class StartTests
 	[InlineData(61, true)]
 	public void TimeAwayPaysTheBankShareWithWelcomeBackFromAMinute(int secondsAway, bool dialog)
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Buy(game, "Lot_1");
 		Finish(game, FindLot("Lot_1"));
 		game.Run("press CloseTapped", "frames 5");
@@ -201,7 +201,7 @@ public class StartTests
 	[Fact]
 	public void BuildButtonUpgradesTheOldestFinishedLot()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		Buy(game, "Lot_1");
 		Finish(game, FindLot("Lot_1"));
 		game.Run("press CloseTapped");
@@ -229,7 +229,7 @@ public class StartTests
 	[Fact]
 	public void BuildWithNoLandAsksToBuyLandInCityOne()
 	{
-		TestGame game = Tutorial();
+		TestGame game = TestGame.PastTutorialPages();
 		double coins = Player.coins;
 		game.Run("press BuildButtonTapped");
 		Assert.Contains("购买土地", game.Run("show"));
@@ -241,14 +241,6 @@ public class StartTests
 		Player.cityLvl = 2;
 		game.Run("press BuildButtonTapped");
 		Assert.False(NavController.IsShowingDialog());
-	}
-
-	/// <summary>A fresh game with the first two tutorial steps closed, as a new player does.</summary>
-	static TestGame Tutorial()
-	{
-		var game = new TestGame();
-		game.Run("press CloseTapped", "press CloseTapped");
-		return game;
 	}
 
 	/// <summary>Tap an empty lot and zone it residential (past the half second the HUD ignores taps after a menu).</summary>

@@ -24,6 +24,14 @@ public class TestGame
 		Cmd.Frames(1);
 	}
 
+	/// <summary>A fresh game with the tutorial's first two pages closed, as a new player does (step 1 stays current).</summary>
+	public static TestGame PastTutorialPages(bool editor = false)
+	{
+		var game = new TestGame(null, editor);
+		game.Run("press CloseTapped", "press CloseTapped");
+		return game;
+	}
+
 	/// <summary>Runs typed commands, as at the start's prompt, and returns what they print.</summary>
 	public string Run(params string[] lines)
 	{

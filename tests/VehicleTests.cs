@@ -10,8 +10,7 @@ public class VehicleTests
 	// A fresh game with the tutorial closed and the city ready for a tap (no half-second toggle guard).
 	static TestGame Fresh()
 	{
-		var game = new TestGame();
-		game.Run("press CloseTapped", "press CloseTapped");
+		var game = TestGame.PastTutorialPages();
 		Hud.instance.lastToggleTicks = 0;
 		return game;
 	}
