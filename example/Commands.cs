@@ -68,6 +68,11 @@ public class Commands
 		{
 			o.AppendLine("bad command: " + e.Message + "\n" + Help);
 		}
+		if (EngineHost.QuitRequested)
+		{
+			Quit = true;
+			o.AppendLine("the app quit (Application.Quit); the session ends");
+		}
 		return o.ToString();
 	}
 

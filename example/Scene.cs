@@ -217,7 +217,9 @@ public static class Scene
 			Blank.Child(Blank.Find(m, "CloudButton"), "CloudButtonLbl", true).AddComponent<TMPro.TextMeshProUGUI>();
 			Blank.Move(m, "GamesButton");
 			Blank.Move(m, "ShopButton");
-			Blank.Listen(m, "socialButton", "SocialTapped");
+			// The achievements button is the one that shows the platform's icon (gpgsImage, which
+			// Awake swaps); socialButton is another, which Awake hides.
+			Blank.Listen(m, "gpgsImage", "SocialTapped");
 		}));
 		Prefab("CloudMenu", () => Blank.Ui("CloudMenu", typeof(CloudMenu), m => {
 			Blank.Move(m, "pCodeBtn", "pCodeLbl");

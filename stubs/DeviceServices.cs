@@ -14,7 +14,6 @@ namespace Device {
 		
 		public static bool initialized;
 		public static bool ready;           // a video is cached
-		public static int cacheRequests;    // how often a video was requested
 		public static int videosShown;      // how many videos "played"
 		
 		public static void Init() {
@@ -24,7 +23,6 @@ namespace Device {
 		public static void Cache() {
 			if(!initialized)
 				return;
-			cacheRequests++;
 			ready = true;
 		}
 		
@@ -42,7 +40,7 @@ namespace Device {
 		
 		public static void Reset() {
 			initialized = ready = false;
-			cacheRequests = videosShown = 0;
+			videosShown = 0;
 		}
 	}
 	
@@ -60,7 +58,6 @@ namespace Device {
 			{ "pig", "¥12.00" },
 		};
 		public static List<string> purchases = new List<string>();    // "productId paid" / "productId unpaid"
-		public static int restoreRequests;
 		
 		// The price strings of the asked products that the store sells.
 		public static Dictionary<string, string> FetchProducts(string[] productIds) {
@@ -82,14 +79,12 @@ namespace Device {
 		
 		// Every product is a consumable, so there is never anything to restore.
 		public static List<string> Restore() {
-			restoreRequests++;
 			return new List<string>();
 		}
 		
 		public static void Reset() {
 			testPays = false;
 			purchases.Clear();
-			restoreRequests = 0;
 		}
 	}
 	
@@ -104,7 +99,6 @@ namespace Device {
 		public static Dictionary<string, double> achievements = new Dictionary<string, double>();
 		public static Dictionary<string, long> events = new Dictionary<string, long>();
 		public static Dictionary<string, long> scores = new Dictionary<string, long>();  // best score per board
-		public static int achievementsUIShown;
 		
 		public static string localUserId { get { return signedIn ? userId : null; } }
 		
@@ -142,7 +136,7 @@ namespace Device {
 		}
 		
 		public static void ShowAchievementsUI() {
-			achievementsUIShown++;
+			UnityEngine.Debug.Log("GameCenter: achievements UI shown");
 		}
 		
 		public static void Reset() {
@@ -150,7 +144,6 @@ namespace Device {
 			achievements.Clear();
 			events.Clear();
 			scores.Clear();
-			achievementsUIShown = 0;
 		}
 	}
 	
@@ -164,11 +157,10 @@ namespace Device {
 	public static class NotificationCenter {
 		static NotificationCenter() { Reset(); }
 		
-		public static bool registered;
 		public static List<LocalNotification> scheduled = new List<LocalNotification>();
 		
 		public static void Register() {
-			registered = true;
+			UnityEngine.Debug.Log("NotificationCenter: registered");
 		}
 		
 		public static void Schedule(DateTime fireDate, string title, string body, string appName, int badge) {
@@ -182,7 +174,6 @@ namespace Device {
 		}
 		
 		public static void Reset() {
-			registered = false;
 			scheduled.Clear();
 		}
 	}

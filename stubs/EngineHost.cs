@@ -80,8 +80,10 @@ namespace UnityEngine
 		public static List<string> OpenedUrls { get; } = new List<string>();
 		public static List<string> AudioLog { get; } = new List<string>();
 		public static TouchScreenKeyboard OpenKeyboard { get { return s_Keyboard; } }
+		/// <summary>Set when the game called Application.Quit: the host runs no more frames.</summary>
+		public static bool QuitRequested { get; internal set; }
 
-		/// <summary>Destroys every scene object at once (no messages) and clears the registry, input, Time, URLs, audio log and keyboard.</summary>
+		/// <summary>Destroys every scene object at once (no messages) and clears the registry, input, Time, URLs, audio log, keyboard and quit.</summary>
 		public static void Reset() {
 			foreach (GameObject go in Scene.objects.ToArray()) {
 				foreach (Component c in go.m_Components) c.Release();
@@ -106,6 +108,7 @@ namespace UnityEngine
 			AudioLog.Clear();
 			Exceptions.Clear();
 			s_Keyboard = null;
+			QuitRequested = false;
 		}
 
 		/// <summary>Sets Application.persistentDataPath (creating the folder) and loads PlayerPrefs from it.</summary>

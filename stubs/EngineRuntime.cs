@@ -56,6 +56,8 @@ namespace UnityEngine
 		/// <summary>The game's own data folder: "Assets" under persistentDataPath.</summary>
 		public static string dataPath { get { return Path.Combine(persistentDataPath, "Assets"); } }
 		public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
+		/// <summary>The app ends once this frame is over: the host notes it (EngineHost.QuitRequested) and stops.</summary>
+		public static void Quit() { EngineHost.QuitRequested = true; }
 		/// <summary>Nothing is rendered, so the capture is a blank screen-sized PNG written to filename.</summary>
 		public static void CaptureScreenshot(string filename, int superSize) {
 			int s = Math.Max(1, superSize);

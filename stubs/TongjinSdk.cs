@@ -1,7 +1,7 @@
 // Stand-in for the publisher's SDK (Tongjin): service start-up, exit and contact, video ads,
-// notch-screen layout and platform switches. Headless, nothing is shown; every call is recorded
-// in its class's public Calls list so that a run can read what the game asked for.
-using System.Collections.Generic;
+// notch-screen layout and platform switches. Headless, nothing is shown; each request that the game
+// makes writes one line to the log (stderr), as the device stand-ins do. exitGame ends the app.
+using UnityEngine;
 
 namespace TongjinSdk
 {
@@ -9,24 +9,15 @@ namespace TongjinSdk
 	public class SdkService
 	{
 		public static SdkService Instance { get; private set; }
-		public static readonly List<string> Calls = new List<string>();
-
-		public string appId;
-		public string appSecret;
-		public bool initialized;
 
 		public static void Create()
 		{
-			Calls.Add("Create");
 			Instance = new SdkService();
 		}
 
 		public void init(string appId, string secret)
 		{
-			Calls.Add("init " + appId);
-			this.appId = appId;
-			appSecret = secret;
-			initialized = true;
+			Debug.Log("SdkService: init " + appId);
 		}
 	}
 
@@ -34,16 +25,17 @@ namespace TongjinSdk
 	public class SdkManager
 	{
 		public static readonly SdkManager Instance = new SdkManager();
-		public static readonly List<string> Calls = new List<string>();
 
+		/// <summary>On the device the SDK ends the app here.</summary>
 		public void exitGame()
 		{
-			Calls.Add("exitGame");
+			Debug.Log("SdkManager: exitGame");
+			Application.Quit();
 		}
 
 		public void showContact()
 		{
-			Calls.Add("showContact");
+			Debug.Log("SdkManager: showContact");
 		}
 	}
 
@@ -51,17 +43,15 @@ namespace TongjinSdk
 	public class AdManager
 	{
 		public static readonly AdManager Instance = new AdManager();
-		public static readonly List<string> Calls = new List<string>();
 
 		public bool isAdReady(int slot)
 		{
-			Calls.Add("isAdReady " + slot);
 			return true;
 		}
 
 		public void showAd(int slot)
 		{
-			Calls.Add("showAd " + slot);
+			Debug.Log("AdManager: showAd " + slot);
 		}
 	}
 
@@ -69,21 +59,16 @@ namespace TongjinSdk
 	public class ScreenManager
 	{
 		public static readonly ScreenManager Instance = new ScreenManager();
-		public static readonly List<string> Calls = new List<string>();
 
 		public bool IsExtendedNotchScreen
 		{
-			get
-			{
-				Calls.Add("IsExtendedNotchScreen");
-				return false;
-			}
+			get { return false; }
 		}
 
-		/// <summary>The SDK's own node registry is not here; the request is only recorded.</summary>
+		/// <summary>The SDK's own node registry is not here; the request is only logged.</summary>
 		public void removeNode(string path)
 		{
-			Calls.Add("removeNode " + path);
+			Debug.Log("ScreenManager: removeNode " + path);
 		}
 	}
 
@@ -91,11 +76,9 @@ namespace TongjinSdk
 	public class PlatformManager
 	{
 		public static readonly PlatformManager Instance = new PlatformManager();
-		public static readonly List<string> Calls = new List<string>();
 
 		public bool showContactButton()
 		{
-			Calls.Add("showContactButton");
 			return true;
 		}
 	}

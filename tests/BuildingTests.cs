@@ -1,4 +1,4 @@
-// Issue 7, jobs 1-4 and 8: building focus, power plant, bank, upgrades, building shop and building list.
+// Building focus, power plant, bank, upgrades, building shop and building list.
 using System;
 using System.IO;
 using System.Linq;
@@ -47,7 +47,7 @@ public class BuildingTests
 		game.Run("press CloseTapped");
 	}
 
-	// Job 1: building focus.
+	// Building focus.
 
 	[Fact]
 	public void BuiltLotOpensBuildingFocusAndBuxUpgradeIt()
@@ -122,7 +122,7 @@ public class BuildingTests
 		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(item.imagePath).Take(4));
 	}
 
-	// Job 2: power plant.
+	// Power plant.
 
 	[Fact]
 	public void PowerPlantFocusAndItRisesWithPopulationOnTheNextBuild()
@@ -160,7 +160,7 @@ public class BuildingTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 3: bank.
+	// Bank.
 
 	[Fact]
 	public void BankListUpgradesTheBankForCoins()
@@ -203,7 +203,7 @@ public class BuildingTests
 		Assert.Contains("<sprite=1>1</b>/秒", items[1].uDesc.text);
 	}
 
-	// Job 4: upgrades.
+	// Upgrades.
 
 	[Fact]
 	public void CityhallOpensUpgradeListAndBuyingRaisesEarnings()
@@ -279,7 +279,7 @@ public class BuildingTests
 		Assert.Equal(coins, Player.coins);
 	}
 
-	// Job 8: building shop and building list.
+	// Building shop and building list.
 
 	[Fact]
 	public void BuildingShopUnlocksASpecialBuildingForBux()

@@ -1,4 +1,4 @@
-// Issue 5: the cloud menu's e-mail registration, switching device, cloud save on pause and resume,
+// The cloud menu's e-mail registration, switching device, cloud save on pause and resume,
 // the deep link and the studio's gifts, through the game's own code and the game server's stand-in.
 using System;
 using System.IO;

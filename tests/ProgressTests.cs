@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7, jobs 5, 6, 7 and 9: missions, next city, prestige, tutorial.
+// Missions, next city, prestige and the tutorial.
 public class ProgressTests
 {
 	/// <summary>Buys and zones a lot through its focus, then lets the construction finish.</summary>
@@ -31,7 +31,7 @@ public class ProgressTests
 		return a != null && a.enabled;
 	}
 
-	// ---- Job 5: missions ----
+	// ---- Missions ----
 
 	[Fact]
 	public void MissionProgressMovesWithCarsAndCollectPaysAndMovesOn()
@@ -124,7 +124,7 @@ public class ProgressTests
 		Assert.True(Hud.instance.showingMenu == null);
 	}
 
-	// ---- Job 6: next city ----
+	// ---- Next city ----
 
 	[Fact]
 	public void NextCityNeedsThePopulationThenLoadsCityTwo()
@@ -187,7 +187,7 @@ public class ProgressTests
 		Assert.True(NavController.CurrentDialog() == null);
 	}
 
-	// ---- Job 7: prestige ----
+	// ---- Prestige ----
 
 	[Fact]
 	public void PrestigeCollectsKeysBackToCityOne()
@@ -251,7 +251,7 @@ public class ProgressTests
 		Assert.Equal(1000, City.instance.GetPopulation());
 	}
 
-	// ---- Job 9: tutorial ----
+	// ---- Tutorial ----
 
 	[Fact]
 	public void TutorialWalksItsStepsAsThePlayerPlays()

@@ -1,4 +1,4 @@
-// Issue 8: camera pan and zoom, photo mode, the review request, the editor tools and the scene's small
+// Camera pan and zoom, photo mode, the review request, the editor tools and the scene's small
 // behaviours; each through the example's scene and typed commands, plus the rules they rest on.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
-// Issue 3, the start: a fresh game, earnings, save and reload, time away, buying and zoning a lot,
-// bulk buy, and the build button; each through the example's scene and typed commands.
+// The start: a fresh game, earnings, save and reload, time away, buying and zoning a lot, bulk buy,
+// the build button and the back key; each through the example's scene and typed commands.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -241,6 +241,25 @@ public class StartTests
 		Player.cityLvl = 2;
 		game.Run("press BuildButtonTapped");
 		Assert.False(NavController.IsShowingDialog());
+	}
+
+	[Fact]
+	public void BackKeyClosesTheMenuThenSavesAndQuitsOnTheMainScreen()
+	{
+		TestGame game = TestGame.PastTutorialPages();
+		Buy(game, "Lot_1");
+		AwakeFor(3);
+		game.Cmd.Frames(3);
+		Hud.instance.lastToggleTicks = 0;
+		game.Run("tap Lot_2");
+		Assert.NotNull(Hud.instance.showingMenu);
+		PlayerPrefs.DeleteKey(Player.SaveKey);
+		Assert.DoesNotContain("quit", game.Run("key escape"));
+		Assert.Null(Hud.instance.showingMenu);
+		Assert.False(PlayerPrefs.HasKey(Player.SaveKey));
+		Assert.Contains("the app quit", game.Run("key escape"));
+		Assert.True(PlayerPrefs.HasKey(Player.SaveKey));
+		Assert.True(game.Cmd.Quit);
 	}
 
 	/// <summary>Tap an empty lot and zone it residential (past the half second the HUD ignores taps after a menu).</summary>

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the car, plane and boat lists, vehicles that spawn and move, their coins, their income.</summary>
+/// <summary>The car, plane and boat lists, vehicles that spawn and move, their coins, their income.</summary>
 public class VehicleTests
 {
 	// A fresh game with the tutorial closed and the city ready for a tap (no half-second toggle guard).
@@ -44,7 +44,7 @@ public class VehicleTests
 		return (GameObject)vehicle.GetType().GetField("coin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vehicle);
 	}
 
-	// Jobs 1-3: the lot opens its list, one row per def; too few coins change nothing; enough coins buy.
+	// The lot opens its list, one row per def; too few coins change nothing; enough coins buy.
 	[Theory]
 	[InlineData("Parking", "Car List", "car", typeof(CarListItem), "Sounds/鸣笛")]
 	[InlineData("Airport", "Plane List", "plane", typeof(PlaneListItem), "Sounds/airport")]
@@ -71,7 +71,7 @@ public class VehicleTests
 		Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
 	}
 
-	// Job 4: bought vehicles spawn and move each frame as their scripts say; cars find the next turn point by raycast.
+	// Bought vehicles spawn and move each frame as their scripts say; cars find the next turn point by raycast.
 	[Fact]
 	public void BoughtVehiclesSpawnAndMove()
 	{
@@ -113,7 +113,7 @@ public class VehicleTests
 		Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
 	}
 
-	// Job 5: a tap on a car, plane or boat that carries a coin pays as its HandleTouch says, and the coin goes.
+	// A tap on a car, plane or boat that carries a coin pays as its HandleTouch says, and the coin goes.
 	[Fact]
 	public void TappingAVehicleWithACoinPaysAndTakesTheCoin()
 	{
@@ -151,7 +151,7 @@ public class VehicleTests
 		Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
 	}
 
-	// Job 6: vehicle income in each list's title and in the HUD rate.
+	// Vehicle income in each list's title and in the HUD rate.
 	[Fact]
 	public void VehicleIncomeShowsInListTitlesAndHudRate()
 	{
