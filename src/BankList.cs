@@ -51,6 +51,7 @@ public class BankList : MonoBehaviour {
 		Object fab = Resources.Load ("Prefabs/BankListItemFab");
 		
 		var item0 = default (GameObject);
+		int listed = 0;
 		
 		// Goes from the newest past city down to the first, leaving out the current city
 		// (cityLvl-1), and keeps only cities in this world.
@@ -61,6 +62,7 @@ public class BankList : MonoBehaviour {
 				item0 = Instantiate(fab) as GameObject;			
 				item0.GetComponent<BankListItem>().Populate(f);
 				item0.transform.SetParent(ContentGO.transform,false);	
+				listed++;
 			}
 		}
 		
@@ -70,7 +72,7 @@ public class BankList : MonoBehaviour {
 			
 			Debug.Log("itemHeight: " + itemHeight);
 			
-			(ContentGO.GetComponent<RectTransform>()).SetSizeWithCurrentAnchors(	RectTransform.Axis.Vertical,itemHeight* (Player.cityLvl-1) - ContentGO.GetComponent<VerticalLayoutGroup>().spacing);						
+			(ContentGO.GetComponent<RectTransform>()).SetSizeWithCurrentAnchors(	RectTransform.Axis.Vertical,itemHeight* listed - ContentGO.GetComponent<VerticalLayoutGroup>().spacing);						
 		}
 	}
 	

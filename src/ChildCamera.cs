@@ -45,6 +45,7 @@ public class ChildCamera : MonoBehaviour
 		thisCam.cullingMask = oMask;
 		if (freezeTex != null)
 		{
+			Destroy(freezeTex);
 			freezeTex = null;
 		}
 	}
@@ -92,6 +93,7 @@ public class ChildCamera : MonoBehaviour
 			thisCam.cullingMask = oMask;
 			if (freezeTex != null)
 			{
+				Destroy(freezeTex);
 				freezeTex = null;
 			}
 		}

@@ -18,6 +18,8 @@ public class ColorPropertyChange : MonoBehaviour {
 		if(colorValues == null || colorValues.Length < 2)
 		{
 			Debug.Log("Need to setup colorValues array in inspector");
+			enabled = false;
+			return;
 		}
 		nextIndex = (currentIndex + 1) % colorValues.Length;
 	}

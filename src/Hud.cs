@@ -91,6 +91,10 @@ public class Hud : MonoBehaviour {
         Debug.Log ("BotHudHeight: " + BotHudHeight);
         Debug.Log("Screen: " + Screen.width +"," + Screen.height);
 
+        // In edit mode the scene's own positions stay as they are.
+        if(!Application.isPlaying) {
+            return;
+        }
         // 调整到 Test 刘海屏分辨率能完整展示：
         var offset = new Vector3(0, -150, 0);
         if (TongjinSdk.ScreenManager.Instance.IsExtendedNotchScreen)

@@ -61,8 +61,9 @@ public class MainMenu : MonoBehaviour {
 	public void HandleResBtn() {
 		Debug.Log("RESOLUTION");
 		Screen.SetResolution(720, 1280, true, 30);
-		Camera.main.gameObject.SetActive(false);
-		Camera.main.gameObject.SetActive(true);
+		GameObject cam = Camera.main.gameObject;
+		cam.SetActive(false);
+		cam.SetActive(true);
 	}
 
 	public void HandleShadowsBtn() {

@@ -89,8 +89,10 @@ public class PrettyCity : MonoBehaviour {
 				Camera.main.orthographicSize += zoomDx * (1f / (float)frameRate);
 			}
 		} else if(capFrames > 0) {
-			// Resetting makes the next recording create a fresh folder.
+			// Resetting makes the next recording create a fresh folder; game time follows real time
+			// again.
 			capFrames = 0;
+			Time.captureFramerate = 0;
 		}
 	}
 }

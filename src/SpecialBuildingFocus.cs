@@ -180,7 +180,7 @@ public class SpecialBuildingFocus : MonoBehaviour {
                 // Seeding with the construction millisecond gives the same divisor on every frame
                 // for the same lot, so the value does not jump.
                 System.Random rr = new System.Random(focusLot.constructTime.Millisecond);
-                due = due / (rr.Next() % 64);
+                due = due / (rr.Next() % 64 + 1);
                 emp += "\n<color=#555555>" + focusLot.buildingInfo["dp"] + ":</color> " + Hud.PreSufStr(due) + Hud.NumSuffix(due, true);
             }
 
@@ -285,9 +285,6 @@ public class SpecialBuildingFocus : MonoBehaviour {
                 focusLot.lotLvl++;
 				focusLot.MakeEmpty();
 				focusLot.SetBuilding(info);
-				// The old model is destroyed immediately so SetLot below spawns the new building's
-				// prefab in its place.
-				DestroyImmediate(bmodel);
 				Player.Save();
 			}
 
@@ -302,7 +299,9 @@ public class SpecialBuildingFocus : MonoBehaviour {
             Player.Save();
         }
 
-        // Rerunning SetLot rebuilds the labels, model and sound for the new level.
+        // Rerunning SetLot rebuilds the labels, model and sound for the new level. The old model is
+        // destroyed immediately so SetLot spawns the new one in its place.
+        DestroyImmediate(bmodel);
         SetLot(focusLot);
 
     }

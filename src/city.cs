@@ -106,7 +106,7 @@ public class City : MonoBehaviour {
 		"阿波罗城",
 	};
 	/// <summary>
-	/// One entry per city within a world, read at index cityLvl-1. Start overwrites the current
+	/// One entry per city, as in cityNames, read at index cityLvl-1. Start overwrites the current
 	/// city's entry with its real population cap, so these starting values only hold until a city
 	/// loads.
 	/// </summary>
@@ -119,6 +119,14 @@ public class City : MonoBehaviour {
 		6,
 		7,
 		8,
+		9,
+		10,
+		11,
+		12,
+		13,
+		14,
+		15,
+		16,
 	};
 
 	private GameObject carContainer;

@@ -18,6 +18,10 @@ public class ManagerTests
 		string before = game.Run("press MenuButtonTapped", "show");
 		string after = game.Run("press HandleMusicBtn", "press HandleSFXBtn", "press HandleVideoBtn", "press HandleNoteBtn",
 			"press HandleImmersiveBtn", "press HandleShadowsBtn", "show");
+		// The resolution button turns the main camera off and on again.
+		GameObject cam = Camera.main.gameObject;
+		game.Run("press HandleResBtn", "frames 1");
+		Assert.True(cam.activeSelf);
 		var again = game.Restart();
 		string reopened = again.Run("press CloseTapped", "press CloseTapped", "press MenuButtonTapped", "show");
 		foreach (string s in Settings)

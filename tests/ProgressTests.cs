@@ -177,10 +177,20 @@ public class ProgressTests
 		Assert.Equal("city1(Clone)", City.instance.name);
 		Assert.Empty(Player.pastEarnRates);
 
+		// City 8 leads on to city 9, the first of the second world.
+		Player.cityLvl = 8;
+		City.popLimits[7] = 0;
+		Assert.Contains("下一座城市", game.Run("press LevelButtonTapped", "show"));
+		game.Run("press RightButtonTapped", "frames 6");
+		Assert.Equal("city9(Clone)", City.instance.name);
+		Assert.InRange(Player.coins, Player.StartCoins[1], Player.StartCoins[1] * 1.01);
+		Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
+		game.Run("press CloseTapped");
+
 		Player.cityLvl = City.popLimits.Length;
 		City.popLimits[City.popLimits.Length - 1] = 0;
 		string shown = game.Run("press LevelButtonTapped", "show");
-		Assert.Contains("你完成了8所有城市！声望返回至城市1", shown);
+		Assert.Contains("你完成了16所有城市！声望返回至城市1", shown);
 		Assert.DoesNotContain("下一座城市", shown);
 		game.Run("press RightButtonTapped", "frames 6");
 		Assert.Equal(City.popLimits.Length, Player.cityLvl);

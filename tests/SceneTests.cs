@@ -216,7 +216,7 @@ public class SceneTests
 			string desktop = Path.Combine(fake, "Desktop");
 			Assert.Equal(new[] { "frame_0001.png", "frame_0002.png", "frame_0003.png" }, Directory.GetFiles(Path.Combine(desktop, "ScreenshotFolder")).Select(Path.GetFileName).OrderBy(f => f));
 			Assert.Equal(new[] { "frame_0001.png", "frame_0002.png" }, Directory.GetFiles(Path.Combine(desktop, "ScreenshotFolder1")).Select(Path.GetFileName).OrderBy(f => f));
-			Assert.Equal(30, Time.captureFramerate);
+			Assert.Equal(0, Time.captureFramerate);
 			Assert.False(BokehCanvas.instance.gameObject.activeSelf);
 		}
 		finally
@@ -311,8 +311,12 @@ public class SceneTests
 		Assert.Equal(Camera.main.orthographicSize, blur.orthographicSize);
 		game.Run("press MenuButtonTapped");
 		Assert.Equal(0, blur.cullingMask);
+		RenderTexture frozen = blur.GetComponent<ChildCamera>().freezeTex;
+		Assert.True(frozen != null);
 		game.Run("press CloseTapped", "frames 1");
 		Assert.Equal(-1, blur.cullingMask);
+		// The frozen frame is let go when the menu closes.
+		Assert.True(frozen == null);
 		// The mobile control rig turns its children on.
 		Assert.True(GameObject.Find("MobileControlRig").transform.GetChild(0).gameObject.activeSelf);
 		// BuildButton dims the price while a building goes up.

@@ -210,8 +210,8 @@ public class VehicleTests
 		Near(boat * 0.9, City.BoatCost(3));
 	}
 
-	// Spawn caps: cars up to carsUnlocked x the city's multiplier ((lvl-1) % 8 + 1; cities 1-8 are the ones
-	// played, popLimits has 8), each model that many times in order; planes and boats up to their count.
+	// Spawn caps: cars up to carsUnlocked x the city's multiplier ((lvl-1) % 8 + 1, eight cities
+	// a world), each model that many times in order; planes and boats up to their count.
 	[Theory]
 	[InlineData(1, 1)]
 	[InlineData(4, 4)]
