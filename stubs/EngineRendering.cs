@@ -30,18 +30,15 @@ namespace UnityEngine
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
-		/// <summary>The enabled camera tagged MainCamera on an active object, else the first enabled camera.</summary>
+		/// <summary>The first enabled camera tagged MainCamera on an active object, else null.</summary>
 		public static Camera main {
 			get {
-				Camera first = null;
 				foreach (GameObject go in Scene.objects) {
-					if (!go.activeInHierarchy) continue;
+					if (!go.activeInHierarchy || go.tag != "MainCamera") continue;
 					Camera c = go.GetComponent<Camera>();
-					if (c == null || !c.enabled) continue;
-					if (go.tag == "MainCamera") return c;
-					if (first == null) first = c;
+					if (c != null && c.enabled) return c;
 				}
-				return first;
+				return null;
 			}
 		}
 
