@@ -86,6 +86,8 @@ public class VehicleTests
 		Assert.True(city.boats[0].GetComponent<Boat>().HasCoin());
 
 		Transform car = city.roadCars[0].transform, plane = city.airPlanes[0].transform, boat = city.boats[0].transform;
+		// A plane spawned on a straight heading can start past the bounds and respawn; the step is checked inside them.
+		plane.position = new Vector3(0, 200, 0);
 		Vector3 c0 = car.position, p0 = plane.position, b0 = boat.position;
 		Vector3 cf = car.forward, pf = plane.forward, bf = boat.forward;
 		game.Run("frames 1");
