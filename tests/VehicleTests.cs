@@ -124,12 +124,16 @@ public class VehicleTests
 		UpgradeDefs.IncVar(UpgradeVar.CarEarnAmt, 15);
 		UntilSpawned(game);
 		Ray r = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+		GameObject[] all = { City.instance.roadCars[0], City.instance.airPlanes[0], City.instance.boats[0] };
 
 		foreach (var v in new (MonoBehaviour m, double coin, double bux, double pig)[] {
 			(City.instance.roadCars[0].GetComponent<Car>(), 0.5, 1, 1),
 			(City.instance.airPlanes[0].GetComponent<Airplane>(), 5, 5, 5),
 			(City.instance.boats[0].GetComponent<Boat>(), 15, 10, 10) })
 		{
+			// Only this vehicle is out: another whose coin lies on the ray, by spawn or by chance, would take the tap.
+			foreach (GameObject g in all)
+				g.SetActive(g == v.m.gameObject);
 			// Where the screen's centre meets the vehicle's height.
 			float d;
 			new Plane(Vector3.up, v.m.transform.position).Raycast(r, out d);
@@ -142,7 +146,8 @@ public class VehicleTests
 
 			string o = game.Run("tap " + v.m.name);
 			Assert.Contains("tapped " + v.m.name, o);
-			Assert.Null(CoinOf(v.m));
+			// The vehicle lets go of the tapped coin; a fresh one may spawn by chance in the tap's later frames.
+			Assert.NotSame(coin, CoinOf(v.m));
 			Assert.True(coin == null, "the coin object is destroyed");
 			Assert.Equal(pig + (isBux ? v.bux * times : v.pig), Player.pig);
 			Assert.Equal(bux + (isBux ? v.bux * times : 0), Player.bux);
