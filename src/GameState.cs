@@ -81,21 +81,21 @@ public class GameState {
 		cLots = new Dictionary<string,DSO>();
 		if(City.instance != null) {
 			for(int i=0; i<City.instance.lots.Length; i++) {
-				Lot onemap = City.instance.lots[i];
+				Lot lot = City.instance.lots[i];
 
-				int lvl = onemap.rawLotLvl;
-				string building = (onemap.building == null) ? string.Empty : (string)onemap.buildingInfo["fab"];
-				float rot = onemap.bRot;
+				int lvl = lot.rawLotLvl;
+				string building = (lot.building == null) ? string.Empty : (string)lot.buildingInfo["fab"];
+				float rot = lot.bRot;
 				// Build time is stored as ticks since the reference date; earlier times clamp to
 				// 0, so the saved value is never negative.
-				long bTime = onemap.constructTime.Ticks - RefDateTicks;
+				long bTime = lot.constructTime.Ticks - RefDateTicks;
 				if(bTime < 0L) bTime = 0L;
-				bool hist = onemap.historical;
-				int type = (int)onemap.type;
+				bool hist = lot.historical;
+				int type = (int)lot.type;
 				
 				// Lots are keyed by name, so a later lot with the same name replaces an earlier
 				// one.
-				cLots[onemap.name] = new DSO{{"l",lvl},{"z",type},{"f",building},{"r",rot},{"b",bTime},{"h",hist}};
+				cLots[lot.name] = new DSO{{"l",lvl},{"z",type},{"f",building},{"r",rot},{"b",bTime},{"h",hist}};
 			}
 		}
 

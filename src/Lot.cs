@@ -43,8 +43,8 @@ public class Lot : MonoBehaviour
 	
 	private double eBase = 0;
 	private double eB1 = 0;
-	private int lll = 0;
-	private bool llb = false;
+	private int lastLotLvl = 0;
+	private bool lastIsBuilding = false;
 	
 	private static Material defMat;
 	
@@ -145,12 +145,12 @@ public class Lot : MonoBehaviour
 			} else if (progress != null) {
 				// Progress is elapsed over total time. For a 10 s build with 4 s elapsed, the bar
 				// is at 0.4.
-				long fulfillmentTime = constructTime.Ticks - constructStartTime.Ticks;
-				long msfulfillmentTime = DateTime.Now.Ticks - constructStartTime.Ticks;
+				long totalTicks = constructTime.Ticks - constructStartTime.Ticks;
+				long elapsedTicks = DateTime.Now.Ticks - constructStartTime.Ticks;
 
-				float construct = (float)msfulfillmentTime/(float)fulfillmentTime;
+				float fraction = (float)elapsedTicks/(float)totalTicks;
 
-				progress.SetProgress(construct);
+				progress.SetProgress(fraction);
 				progress.gameObject.SetActive(!City.instance.IsBokeh());
 			}
 		} else if (toBuild == null && building != null && building.transform.localPosition.y < -1) {
@@ -199,11 +199,11 @@ public class Lot : MonoBehaviour
 		// eB1 is cached per effective level and recomputed when that level or isBuilding changes. Example:
 		// level 4, size 32, not building gives 5*4 + 4^1.85 ≈ 33 per second. Any size other than
 		// 32 is multiplied by 4.
-		if (lotLvl != lll || isBuilding() != llb)
+		if (lotLvl != lastLotLvl || isBuilding() != lastIsBuilding)
 		{
             eB1 = (5 * ((!isBuilding() ? lotLvl : lotLvl - 1)) + Mathf.Pow(lotLvl, 1.85f)) * (lotSize == 32 ? 1 : 4);
-            lll = lotLvl;
-            llb = isBuilding();
+            lastLotLvl = lotLvl;
+            lastIsBuilding = isBuilding();
 		}
 		
 		eBase = eB1 * seconds;

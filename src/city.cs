@@ -207,7 +207,7 @@ public class City : MonoBehaviour {
 			string k = ""+(i+1);
 			if(Player.pastEarnRates.ContainsKey(k))
 			{
-				_regionBankEarn += (double)Player.pastEarnRates[k];
+				_regionBankEarn += Player.pastEarnRates[k];
 			}
 		}
 		Debug.Log("_regionBankEarn: " + _regionBankEarn);
@@ -504,8 +504,8 @@ public class City : MonoBehaviour {
 	}
 
 
-	public void HandleSocialAuth(bool succcess){
-		if(succcess){
+	public void HandleSocialAuth(bool success){
+		if(success){
 			if(NBSync.shouldCheckIfSocalSave()){
 				NBSync.checkIfSocialHasSave(delegate(bool suc, string pID, string pSave) {
 					if(suc)
@@ -549,15 +549,15 @@ public class City : MonoBehaviour {
 		{
 			return 0;
 		}
-		int earnedBeforeFinish = 1;
+		int earned = 1;
 		for(int currCity=2; currCity<Player.cityLvl; currCity++)
 		{
-			earnedBeforeFinish+= Mathf.RoundToInt(Mathf.Pow(2,currCity)*1);
+			earned+= Mathf.RoundToInt(Mathf.Pow(2,currCity)*1);
 		}
 		float percEarnedForFinish = Mathf.Min(1, (float)(GetPopulation()/popLimits[Player.cityLvl-1]));
-		earnedBeforeFinish+= Mathf.RoundToInt(Mathf.Pow(2,Player.cityLvl)*percEarnedForFinish*1);
-        earnedBeforeFinish = (int)((double)earnedBeforeFinish * (1 + UpgradeDefs.GetVar(UpgradeVar.EpicKeyBonus)));
-        return earnedBeforeFinish;
+		earned+= Mathf.RoundToInt(Mathf.Pow(2,Player.cityLvl)*percEarnedForFinish*1);
+        earned = (int)((double)earned * (1 + UpgradeDefs.GetVar(UpgradeVar.EpicKeyBonus)));
+        return earned;
 	}
 
 	/// <summary>
@@ -897,7 +897,7 @@ public class City : MonoBehaviour {
 		// interval passes in 6 real seconds.
 		if( UpgradeDefs.GetVar(UpgradeVar.ABuild11S) != 0){
 			double elapsedTicks = (System.DateTime.Now.Ticks-lastABTime)*Time.timeScale;
-			double timeToWait =(double)((long)(11+UpgradeDefs.GetVar(UpgradeVar.ABuild11S)) * 10000000);
+			double timeToWait =(double)((long)(11+UpgradeDefs.GetVar(UpgradeVar.ABuild11S)) * System.TimeSpan.TicksPerSecond);
 
 			timeToWait /= 1 + UpgradeDefs.GetVar(UpgradeVar.BotSpeedMult);
 			Hud.instance.UpdateAutoBar((float)(elapsedTicks/timeToWait));
@@ -1265,7 +1265,7 @@ public class City : MonoBehaviour {
 		float totalRes = 0;
 		float totalBus = 0;
 		float totalServ = 0;
-		float lotSize = 0;
+		float lotUnits = 0;
 		for(int idx = 0; idx < instance.lots.Length; idx++)
 		{
 			Lot curLot = instance.lots[idx];
@@ -1273,21 +1273,21 @@ public class City : MonoBehaviour {
 			{
 				continue;
 			}
-			lotSize = 1;
+			lotUnits = 1;
 			if (curLot.lotSize > 32)
 			{
-				lotSize = 4;
+				lotUnits = 4;
 			} 
-			totalLots+=lotSize;
+			totalLots+=lotUnits;
 			if (curLot.type==ZoneType.Residential)
 			{
-				totalRes+=lotSize;
+				totalRes+=lotUnits;
 			}else if (curLot.type==ZoneType.Business)
 			{
-				totalBus+=lotSize;
+				totalBus+=lotUnits;
 			}else if (curLot.type==ZoneType.Service)
 			{
-				totalServ+=lotSize;
+				totalServ+=lotUnits;
 			}
 		}
 		if (totalBus == 0)
@@ -1660,7 +1660,7 @@ public class City : MonoBehaviour {
 		{
 			return;
 		}
-		RaycastHit earliestHit = hits[0];
+		RaycastHit targetHit = hits[0];
 		for(int i = 0; i < hits.Length; i++)
 		{
 			RaycastHit curHit = hits [i];
@@ -1668,25 +1668,25 @@ public class City : MonoBehaviour {
 				continue;
 			}
 			if(curHit.transform.GetComponentInParent<Airplane>()!=null && curHit.transform.GetComponentInParent<Airplane>().HasCoin()){
-				earliestHit = curHit;
+				targetHit = curHit;
 				break;
 			}
 			if(curHit.transform.GetComponentInParent<Car>()!=null && curHit.transform.GetComponentInParent<Car>().HasCoin()){
-				earliestHit = curHit;
+				targetHit = curHit;
 				break;
 			}
 			if(curHit.transform.GetComponentInParent<Boat>()!=null && curHit.transform.GetComponentInParent<Boat>().HasCoin()){
-				earliestHit = curHit;
+				targetHit = curHit;
 				break;
 			}
 			if(curHit.transform.GetComponentInParent<Lot>()!=null){
-				earliestHit = curHit;
+				targetHit = curHit;
 			}
 		}
-		Lot hitLot = earliestHit.transform.GetComponentInParent<Lot>();
-		Car hitCar = earliestHit.transform.GetComponentInParent<Car>();
-		Boat hitBoat = earliestHit.transform.GetComponentInParent<Boat>();
-		Airplane hitAir = earliestHit.transform.GetComponentInParent<Airplane>();
+		Lot hitLot = targetHit.transform.GetComponentInParent<Lot>();
+		Car hitCar = targetHit.transform.GetComponentInParent<Car>();
+		Boat hitBoat = targetHit.transform.GetComponentInParent<Boat>();
+		Airplane hitAir = targetHit.transform.GetComponentInParent<Airplane>();
 
 		if(hitAir != null){
 			hitAir.HandleTouch();
@@ -1708,7 +1708,7 @@ public class City : MonoBehaviour {
 		GameObject targetCarPoint = Car.turnPoints[RXRandom.Range(0, Car.turnPoints.Length)];
 		CarPoint cp = targetCarPoint.GetComponent<CarPoint> ();
 		for(int carInd = 0; carInd < roadCars.Count; carInd++){
-			GameObject curCar = roadCars[carInd] as GameObject;
+			GameObject curCar = roadCars[carInd];
 			// No spawn within 15 units of an existing car, so cars do not stack at one point. The
 			// frame is skipped and CheckCarSpawn tries again later.
 			if((targetCarPoint.transform.position-curCar.transform.position).magnitude < 15){
@@ -1757,7 +1757,7 @@ public class City : MonoBehaviour {
 		Boat.CheckPoints ();
 		GameObject targetBoatPoint = Boat.turnPoints[RXRandom.Range(0, Boat.turnPoints.Length-2)];
 		for(int boatInd = 0; boatInd < boats.Count; boatInd++){
-			GameObject curBoat = boats[boatInd] as GameObject;
+			GameObject curBoat = boats[boatInd];
 			// Boats need 300 units of clearance from other boats at the chosen spawn point.
 			if((targetBoatPoint.transform.position-curBoat.transform.position).magnitude < 300){
 				return;
@@ -1842,7 +1842,7 @@ public class City : MonoBehaviour {
 		{
 			List<DSO> bldInfos = BuildingDefs.BuildingInfoList(true, false);
 			if (bldInfos.Count > 0){
-				DSO randInfo = bldInfos[RXRandom.Range(0, bldInfos.Count)] as DSO;
+				DSO randInfo = bldInfos[RXRandom.Range(0, bldInfos.Count)];
 				Player.buildings[(string)randInfo["fab"]] =  1;
 
 				NavController.ShowDialog("", "Special Building Gift!\n<b>"+randInfo["name"]+"</b> 已解锁！",
@@ -1878,7 +1878,7 @@ public class City : MonoBehaviour {
 
 			List<DSO> bldInfos = BuildingDefs.BuildingInfoList(true, false);
 			if (bldInfos.Count > 0){
-				DSO randInfo = bldInfos[RXRandom.Range(0, bldInfos.Count)] as DSO;
+				DSO randInfo = bldInfos[RXRandom.Range(0, bldInfos.Count)];
 				PlayerPrefs.SetString("sbsalefab", (string)randInfo["fab"]);
 			}
 		}
@@ -2000,7 +2000,7 @@ public class City : MonoBehaviour {
 		lastAutoUpgrade = System.DateTime.Now.Ticks;
 		for(int i = 0; i < UpgradeDefs.items.Count; i++)
 		{
-			DSO info = UpgradeDefs .items[i] as DSO;
+			DSO info = UpgradeDefs .items[i];
 			if(info.ContainsKey("t") && (int)info["t"]==0){
 				continue;
 			}
