@@ -55,7 +55,7 @@ public class Hud : MonoBehaviour {
 	public static Hud instance = null;
 
 	private static string suf = "";
-	private static int noc = 0;
+	private static int numCommas = 0;
 	public static float avgFPS = 30f;
 	private int fCount = 0;
 	private long lastFrameCalc = 0;
@@ -121,13 +121,13 @@ public class Hud : MonoBehaviour {
 
     void MoveObject(string name, Vector3 offset)
     {
-        var topBar = GameObject.Find(name);
-        if (topBar == null)
+        var go = GameObject.Find(name);
+        if (go == null)
         {
             Debug.LogWarning("Hud.MoveObject: " + name + " not exists!");
             return;
         }
-        topBar.transform.localPosition += offset;
+        go.transform.localPosition += offset;
     }
 
     void OnDestroy()
@@ -265,7 +265,7 @@ public class Hud : MonoBehaviour {
 			SetBuildAttract(false);
 		}
 
-		if((DateTime.Now.Ticks - lastFrameCalc)>=10000000) {
+		if((DateTime.Now.Ticks - lastFrameCalc)>=TimeSpan.TicksPerSecond) {
 			avgFPS = (fCount * 10000000f / (DateTime.Now.Ticks - lastFrameCalc));
 			fpsText.text = Mathf.RoundToInt(avgFPS).ToString() + " FPS";
 			lastFrameCalc = DateTime.Now.Ticks;
@@ -692,29 +692,29 @@ public class Hud : MonoBehaviour {
                 AdManager.Instance.showAd(2);
             }
 			int pllen = City.popLimits.Length;
-			bool pe=false,
-				 we=false;
+			bool completedAll=false,
+				 worldChanged=false;
 			int keys = 0;
 			int oldWN = City.WorldNum();
 			if(Player.cityLvl==pllen) {
-				pe = true;
+				completedAll = true;
 				keys = City.instance.KeysEarned();
 				Player.completions++;
 			}
 			Player.pastEarnRates[Player.cityLvl.ToString()] = Player.earnRate * (1d+0.002d*City.instance.bankLot.lotLvl);
 			Player.cityLvl++;
 			if(City.WorldNum()>oldWN) {
-				we = true;
+				worldChanged = true;
 			}
 
 			if(Player.cityLvl>pllen) {
 				Player.cityLvl = 1;
-				we = true;
+				worldChanged = true;
 			}
 
 			Player.coins = Player.StartCoins[City.WorldNum()]*((Player.cityLvl-1) % 8 + 1);
             Player.earnRate = 0;
-			if(we) {
+			if(worldChanged) {
 				Player.pastEarnRates.Clear();
 			}
 
@@ -723,7 +723,7 @@ public class Hud : MonoBehaviour {
 
 			NavController.ClearCurrentDialog(true);
 
-			if(pe) {
+			if(completedAll) {
 				NavController.ShowDialog("", "你取得了 <b>" + keys.ToString("n0") + " 个钥匙</b> " +
 											"完成所有" + pllen + "城市！", "", "收集", HandleKeysDlg, keys, "key");
 
@@ -790,9 +790,9 @@ public class Hud : MonoBehaviour {
 
 	public static string NumSuffix(double num,bool longVer=false) {
 		suf = "";
-		noc = (int)(Mathf.Log10((float)num)/3);
+		numCommas = (int)(Mathf.Log10((float)num)/3);
 		if(longVer) {
-			switch (noc) {
+			switch (numCommas) {
 				case 2:
 					suf = "百万";
 					break;
@@ -825,7 +825,7 @@ public class Hud : MonoBehaviour {
 			}
 		}
 		else {
-			switch (noc) {
+			switch (numCommas) {
 				case 2:
 					suf = "M";
 					break;
@@ -862,10 +862,10 @@ public class Hud : MonoBehaviour {
 	}
 
 	public static string PreSufStr(double num) {
-		noc = (int)(Mathf.Log10((float)num)/3);
-		if(noc<2) {
+		numCommas = (int)(Mathf.Log10((float)num)/3);
+		if(numCommas<2) {
 			return num.ToString("n0");
 		}
-		return (num/Mathf.Pow(10f,noc*3f)).ToString("n2");
+		return (num/Mathf.Pow(10f,numCommas*3f)).ToString("n2");
 	}
 }

@@ -486,10 +486,10 @@ public static class MissionDefs
 		int i;
 		for(i=0; i<items.Count; i++)
 		{
-			DSO tmp = items[i];
-			if (!completed.ContainsKey((string)tmp["id"])){
-				if(forceID == null || forceID == (string)tmp["id"]){
-					curMission = tmp;
+			DSO item = items[i];
+			if (!completed.ContainsKey((string)item["id"])){
+				if(forceID == null || forceID == (string)item["id"]){
+					curMission = item;
 					Debug.Log("Found curMission: " + (string)curMission["id"]);
 					break;
 				}

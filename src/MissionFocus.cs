@@ -76,10 +76,10 @@ public class MissionFocus : MonoBehaviour {
 				fabModel.transform.Rotate(Vector3.up, -45.0f);
 				
 				// scale
-				float bounds = fabModel.GetComponentInChildren<MeshRenderer>().gameObject.AddComponent<BoxCollider>().size.y;
+				float height = fabModel.GetComponentInChildren<MeshRenderer>().gameObject.AddComponent<BoxCollider>().size.y;
 				// Fits the model into 32 units using the larger of its height and its footprint
 				// size, e.g. height 48 on a size-32 building gives scale 32/48 ≈ 0.67.
-				float scale = 32.0f / ((bounds > (int)bDef["size"]) ? bounds : (int)bDef["size"]);
+				float scale = 32.0f / ((height > (int)bDef["size"]) ? height : (int)bDef["size"]);
 				fabModel.transform.localScale = new Vector3(scale, scale, scale);
 			}
 			missionDescText.text = ((string)mission["desc"]).Replace("[need]", needTxt);

@@ -1076,8 +1076,7 @@ public static class UpgradeDefs {
     /// which only touch keys that already exist.
     /// </summary>
     private static void ZeroVar(UpgradeVar vType) {
-        string vv = vType.ToString();
-        uvars[vv]=0;
+        uvars[vType.ToString()]=0;
     }
 
     /// <summary>
@@ -1085,13 +1084,13 @@ public static class UpgradeDefs {
     /// until it is.
     /// </summary>
     public static void IncVar(UpgradeVar vType, double amt) {
-        string vv = vType.ToString();
+        string key = vType.ToString();
         // The key must be exactly the enum name. The Epic/non-Epic split in the reset helpers
         // reads this string's prefix.
-        if (uvars.ContainsKey(vv)) {
-            uvars[vv]+=amt;
+        if (uvars.ContainsKey(key)) {
+            uvars[key]+=amt;
         } else {
-            uvars[vv]=amt;
+            uvars[key]=amt;
         }
     }
 

@@ -30,13 +30,13 @@ public class UpgradeList : MonoBehaviour {
         
         isEpic = epic;
         // Latches: once an item with "t" of 0 is seen, every later item counts as epic too.
-        bool zero = false;
+        bool inEpic = false;
         // Removes only the first UListItem found, and expects at least one to exist under
         // ContentGO.
         DestroyImmediate(ContentGO.GetComponentInChildren<UListItem>().gameObject);
         Object ufab = Resources.Load("Prefabs/UListItemFab");
         Object spacefab = Resources.Load("Prefabs/UListSpacerFab");
-        GameObject obj = null;
+        GameObject row = null;
         float hght = 0;
         int lastT = 0;
         for (int i = 0; i < UpgradeDefs.items.Count; i++)
@@ -48,29 +48,29 @@ public class UpgradeList : MonoBehaviour {
                 // first see if this is an item where t == 0
                 if (upd.ContainsKey("t") && (int)upd["t"] == 0)
                 {
-                    zero = true;
+                    inEpic = true;
                 }
-                if ((isEpic == false) || zero)
+                if ((isEpic == false) || inEpic)
                 {
-                    if (isEpic == false && zero)
+                    if (isEpic == false && inEpic)
                     {
                         break;
                     }
                     // only look at epic or global items
                     if (upd.ContainsKey("id"))
                     {
-                        obj = Instantiate(ufab) as GameObject;
-                        obj.GetComponent<UListItem>().Populate(upd);
+                        row = Instantiate(ufab) as GameObject;
+                        row.GetComponent<UListItem>().Populate(upd);
                         lastT = (int)upd["t"];
                     }
                     else
                     {
-                        obj = Instantiate(spacefab) as GameObject;
-                        TextMeshProUGUI txt = obj.GetComponentInChildren<TextMeshProUGUI>();
+                        row = Instantiate(spacefab) as GameObject;
+                        TextMeshProUGUI txt = row.GetComponentInChildren<TextMeshProUGUI>();
                         // A spacer reads "t" from the item before it, so a spacer must never come
                         // first in UpgradeDefs.items.
                         int t = (int)UpgradeDefs.items[i - 1]["t"];
-                        int t_I = (int)City.popLimits[t];
+                        int popLimit = (int)City.popLimits[t];
                         if (lastT == 0)
                         {
                             txt.text = "";
@@ -83,8 +83,8 @@ public class UpgradeList : MonoBehaviour {
                             txt.text = "<b>完成上一级的2/4后开启第" + (lastT + 1).ToString() + "级</b>";
                         }
                     }
-                    obj.transform.SetParent(ContentGO.transform, false);
-                    hght += obj.GetComponent<LayoutElement>().preferredHeight + ContentGO.GetComponent<VerticalLayoutGroup>().spacing;
+                    row.transform.SetParent(ContentGO.transform, false);
+                    hght += row.GetComponent<LayoutElement>().preferredHeight + ContentGO.GetComponent<VerticalLayoutGroup>().spacing;
                 }
             }
         }
