@@ -281,7 +281,7 @@ public static class BuildingDefs
             // The casts assume each entry stores "type" as ZoneType, "fab" and "lvl" as string,
             // and "size" as a boxed int. A missing key or a different boxed type throws.
             var iType = (ZoneType)info["type"];
-            var _s = (string)info["fab"];
+            var fab = (string)info["fab"];
             int s = (int)info["size"];
             // The "lvl" string must be two integers joined by a single '-'. A missing part, a
             // negative number or extra text makes int.Parse throw, or indexing L[1] fail, and that
@@ -311,7 +311,7 @@ public static class BuildingDefs
                     // Zoned buildings are offered only if the player has them, either as built-in
                     // or in Player.buildings. The infrastructure types in the case labels above
                     // skip this check, so they are always eligible whatever the player owns.
-                    if (!Player.builtInBuildings.ContainsKey(_s) && !Player.buildings.ContainsKey(_s)) {
+                    if (!Player.builtInBuildings.ContainsKey(fab) && !Player.buildings.ContainsKey(fab)) {
                         continue;
                     }
                     break;
@@ -322,7 +322,7 @@ public static class BuildingDefs
             if (s == wSize && type == wType && wLvl >= minL && wLvl <= maxL){
                 // The avoid keys are fab names. Only their presence counts, so an entry mapped to
                 // false is still avoided.
-                if (avoid == null || !avoid.ContainsKey(_s)) {
+                if (avoid == null || !avoid.ContainsKey(fab)) {
                     list.Add(info);
                 }
             }
@@ -363,7 +363,7 @@ public static class BuildingDefs
         var list = new List<DSO>();
         for (var i = 0; i < infos.Count; i++) {
             var info = infos[i];
-            var _s = (string)info["fab"];
+            var fab = (string)info["fab"];
             var type = (ZoneType)info["type"];
             // Construction and the fixed infrastructure types are never unlockable, so they never
             // enter the candidate list. Entries sharing a fab each count separately, so a repeated
@@ -378,7 +378,7 @@ public static class BuildingDefs
                 case ZoneType.Airport:
                     break;
                 default:
-                    if (!Player.buildings.ContainsKey(_s)) {
+                    if (!Player.buildings.ContainsKey(fab)) {
                         list.Add(info);
                     }
                     break;
@@ -402,7 +402,7 @@ public static class BuildingDefs
         var list = new List<DSO>();
         for (var i = 0; i < infos.Count; i++) {
             var info = infos[i];
-            var _s = (string)info["fab"];
+            var fab = (string)info["fab"];
             var type = (ZoneType)info["type"];
             // Infrastructure and construction types are left out of all three lists.
             switch (type) {
@@ -416,17 +416,17 @@ public static class BuildingDefs
                     break;
                 default:
                     if (orig) {
-                        if (Player.builtInBuildings.ContainsKey(_s)) {
+                        if (Player.builtInBuildings.ContainsKey(fab)) {
                             list.Add(info);
                         }
                     }
                     else if (locked) {
-                        if (!Player.builtInBuildings.ContainsKey(_s) && !Player.buildings.ContainsKey(_s)) {
+                        if (!Player.builtInBuildings.ContainsKey(fab) && !Player.buildings.ContainsKey(fab)) {
                             list.Add(info);
                         }
                     }
                     else {
-                        if (!Player.builtInBuildings.ContainsKey(_s) && Player.buildings.ContainsKey(_s)) {
+                        if (!Player.builtInBuildings.ContainsKey(fab) && Player.buildings.ContainsKey(fab)) {
                             list.Add(info);
                         }
                     }

@@ -188,12 +188,12 @@ public class BuildingFocus : MonoBehaviour
         bmodel.transform.localScale = new Vector3(bscale, bscale, bscale);                
 
         // Text
-        string blvl = lot.IsEmpty() ? (lot.lotSize <= 32 ? "空闲小型" : "空闲大型") + "Lot" : lot.buildingInfo["name"] as string;
+        string bname = lot.IsEmpty() ? (lot.lotSize <= 32 ? "空闲小型" : "空闲大型") + "Lot" : lot.buildingInfo["name"] as string;
         // Names of building types the player owns in Player.buildings get a "special" suffix.
         if (!lot.IsEmpty() && Player.buildings.ContainsKey((string)lot.buildingInfo["fab"]))
-            blvl += "（特殊）";
+            bname += "（特殊）";
 
-        buildingNameText.text = blvl;
+        buildingNameText.text = bname;
         buildingLevelText.text = lot.IsEmpty() ? "特价" : "等级" + lot.lotLvl.ToString("n0");
 
         if (!lot.IsEmpty())
@@ -246,10 +246,10 @@ public class BuildingFocus : MonoBehaviour
             string revStr = "<color=#555555>利润:</color> " + Hud.PreSufStr ((focusLot.EarningsForSeconds(1f)) * Time.timeScale) + "<color=#555555>" + Hud.NumSuffix((focusLot.EarningsForSeconds(1f)) * Time.timeScale, false) + "/秒</color>";
             // Demand category becomes a percentage of income, 10 points per step with the sign
             // flipped. Example: category -2 shows "+20%".
-            int demCatIndex = -10 * City.DemandCatForZone(focusLot.type);
+            int demPercent = -10 * City.DemandCatForZone(focusLot.type);
             revStr += "\n<color=#555555>需求:</color> " + City.DemandStringForZone(focusLot.type);
-            if (demCatIndex != 0)
-                revStr += " (" + (demCatIndex <= 0 ? string.Empty : "+") + demCatIndex.ToString() + "% 收入)";
+            if (demPercent != 0)
+                revStr += " (" + (demPercent <= 0 ? string.Empty : "+") + demPercent.ToString() + "% 收入)";
             if (focusLot.buildingInfo.ContainsKey("boost"))
                 revStr += "\n<color=#555555>特别加成：</color><color=#008331FF> +" + ((int)focusLot.buildingInfo["boost"]).ToString("n0") + "%</color>";
             if (focusLot.buildingInfo.ContainsKey("dp"))
@@ -366,8 +366,7 @@ public class BuildingFocus : MonoBehaviour
 
     bool CheckPower()
     {
-        bool can = true;
-        return can;
+        return true;
     }
 
     void BuildNewZone(ZoneType ztype)

@@ -215,7 +215,7 @@ public class BuildingShop : MonoBehaviour
             int bsize = int.Parse(dso["size"].ToString());
             // Models are scaled against a 32-unit footprint: size 32 gives scale 1, size 64 gives
             // 0.5.
-            float scale = 32f / (float)bsize;
+            float scale = 32f / bsize;
             bmodel.transform.localScale = new Vector3(scale, scale, scale);
             bmodel.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 
@@ -265,7 +265,7 @@ public class BuildingShop : MonoBehaviour
             return;
         }
 
-        string lvlx = (focusDSO["lvl"] as string).Split('-')[0];
+        string minLvl = (focusDSO["lvl"] as string).Split('-')[0];
 
         string desc = "<color=#555555>区块:</color> " + ZoneTypeDesc.get((ZoneType)focusDSO["type"]);
         if (focusDSO.ContainsKey("boost"))
@@ -290,14 +290,14 @@ public class BuildingShop : MonoBehaviour
         {
             // Buildings with neither key cost 10 per level of the range's lower bound: "3-5" gives
             // 30.
-            focusCost = (double.Parse(lvlx) * 5d) * 2;
+            focusCost = (double.Parse(minLvl) * 5d) * 2;
         }
 
         buildingStatsText.text = desc;
 
         keyCountText.text = "<sprite=5>" + Player.keys.ToString("n0");
-        int rnd = Mathf.RoundToInt((float)Player.keysSpent);
-        totalEarnBoostText.text = "游戏收入\n加成： <b><color=#008331FF>+" + rnd.ToString() + "%";
+        int boostPct = Mathf.RoundToInt((float)Player.keysSpent);
+        totalEarnBoostText.text = "游戏收入\n加成： <b><color=#008331FF>+" + boostPct.ToString() + "%";
     }
 
     void NextBuilding(int dir)

@@ -60,7 +60,7 @@ public class EmptyFocus : MonoBehaviour {
         // Empty lots get a dark grey header (0x333333).
         Color hdrBkg = !lot.IsEmpty() ? ZoneColors.TypeColor(lot.type) : RXUtils.GetColorFromHex(0x333333);
 
-        ((Graphic)buildingNameText.transform.parent.gameObject.GetComponent<Image>()).color = hdrBkg;
+        buildingNameText.transform.parent.gameObject.GetComponent<Image>().color = hdrBkg;
 
         // A lotSize of 32 or less counts as small, and anything larger as large. "（特殊）" is added
         // when Player.buildings holds the building's fab key.
@@ -205,9 +205,9 @@ public class EmptyFocus : MonoBehaviour {
 		bulkButton.gameObject.SetActive(true);
 		
 		// Recomputed every frame, so count and cost follow the coin balance.
-		DSO tmp = City.AffordableLotsForSize(focusLot);
-		bulkLotCount = (int)tmp["count"];
-		bulkLotCost = (double)tmp["cost"];
+		DSO affordable = City.AffordableLotsForSize(focusLot);
+		bulkLotCount = (int)affordable["count"];
+		bulkLotCost = (double)affordable["cost"];
 		
 		bulkBtnTitle.text = "批量购买&规划区块\n<sprite=1><color=#000000>" + Hud.PreSufStr(bulkLotCost) + Hud.NumSuffix(bulkLotCost,false);
 		bulkBtnText.text = "购买&自动规划" + bulkLotCount + " " + (focusLot.lotSize <= 32 ? "小型" : "大型") + " 区块";

@@ -40,9 +40,9 @@ public class SpecialBuildingFocus : MonoBehaviour {
         {
             if (Input.GetMouseButtonDown(0))
             {
-                Ray rayy = Camera.main.ScreenPointToRay(Input.mousePosition);
+                Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit hit;
-                if (Physics.Raycast(rayy, out hit))
+                if (Physics.Raycast(ray, out hit))
                 {
                     if (hit.transform.gameObject != null)
                     {
@@ -112,15 +112,15 @@ public class SpecialBuildingFocus : MonoBehaviour {
         string bmodelName = lot.buildingInfo["fab"] as string;
 		Debug.Log("bfabname: " + bmodelName);
         bmodel = Instantiate(Resources.Load("Prefabs/" + bmodelName)) as GameObject;
-        Transform[] transform;
+        Transform[] transforms;
         // The collider goes on the first MeshRenderer child and is doubled in size, so taps
         // slightly outside the mesh still hit the raycast in Update.
         BoxCollider boxCol = bmodel.GetComponentInChildren<MeshRenderer>().gameObject.AddComponent<BoxCollider>();
         boxCol.size = new Vector3(boxCol.size.x*2f,boxCol.size.y*2f,boxCol.size.z*2f);
 
         // Passing true includes inactive children, so every part of the model is on the UI layer.
-        transform = bmodel.GetComponentsInChildren<Transform>(true);
-        foreach (Transform child in transform)
+        transforms = bmodel.GetComponentsInChildren<Transform>(true);
+        foreach (Transform child in transforms)
         {
             child.gameObject.layer = LayerMask.NameToLayer("UI");
         }
@@ -132,8 +132,8 @@ public class SpecialBuildingFocus : MonoBehaviour {
 		bmodel.transform.Rotate(Vector3.up, -45);
 
 		// Scale is inversely proportional to lot size: lotSize 16 gives 2, lotSize 32 gives 1.
-		float scalez = (32.0f / lot.lotSize);
-		bmodel.transform.localScale = new Vector3(scalez, scalez, scalez);
+		float scale = (32.0f / lot.lotSize);
+		bmodel.transform.localScale = new Vector3(scale, scale, scale);
 
 		buildingNameText.text = lot.buildingInfo["name"] as string;
 		buildingLevelText.text = "等级" + lot.lotLvl.ToString("n0");
@@ -171,20 +171,20 @@ public class SpecialBuildingFocus : MonoBehaviour {
 
         } else {
 
-            string emp = "<color=#555555>利润:</color> " + Hud.PreSufStr(focusLot.EarningsForSeconds(1)) + "<color=#555555>" + Hud.NumSuffix(focusLot.EarningsForSeconds(1), false) + "/秒</color>";
+            string statsStr = "<color=#555555>利润:</color> " + Hud.PreSufStr(focusLot.EarningsForSeconds(1)) + "<color=#555555>" + Hud.NumSuffix(focusLot.EarningsForSeconds(1), false) + "/秒</color>";
 
             if(focusLot.buildingInfo.ContainsKey("dp")) {
                 // Ticks are 100 ns, so dividing by 10,000,000 gives whole seconds since
                 // construction: 36,000,000,000 ticks is 3,600 s.
-                double due = (System.DateTime.Now.Ticks - focusLot.constructTime.Ticks) / 10000000;
+                double points = (System.DateTime.Now.Ticks - focusLot.constructTime.Ticks) / System.TimeSpan.TicksPerSecond;
                 // Seeding with the construction millisecond gives the same divisor on every frame
                 // for the same lot, so the value does not jump.
-                System.Random rr = new System.Random(focusLot.constructTime.Millisecond);
-                due = due / (rr.Next() % 64 + 1);
-                emp += "\n<color=#555555>" + focusLot.buildingInfo["dp"] + ":</color> " + Hud.PreSufStr(due) + Hud.NumSuffix(due, true);
+                System.Random rand = new System.Random(focusLot.constructTime.Millisecond);
+                points = points / (rand.Next() % 64 + 1);
+                statsStr += "\n<color=#555555>" + focusLot.buildingInfo["dp"] + ":</color> " + Hud.PreSufStr(points) + Hud.NumSuffix(points, true);
             }
 
-			buildingStatsText.text = emp;
+			buildingStatsText.text = statsStr;
 		}
 
         RefreshHistorical();
@@ -194,17 +194,17 @@ public class SpecialBuildingFocus : MonoBehaviour {
 	string UpgradeableStatsStr() {
 
 		if (focusLot.type == ZoneType.Power) {
-            var wer = "<color=#555555>每个建筑收入：</color> " + Hud.PreSufStr(City.PowerEarningPerLot(0) * Time.timeScale) + "<color=#555555>" + Hud.NumSuffix(City.PowerEarningPerLot(0) * Time.timeScale, false) + "/秒</color>";
+            var perLotStr = "<color=#555555>每个建筑收入：</color> " + Hud.PreSufStr(City.PowerEarningPerLot(0) * Time.timeScale) + "<color=#555555>" + Hud.NumSuffix(City.PowerEarningPerLot(0) * Time.timeScale, false) + "/秒</color>";
 			double total = City.PowerEarntingForTime(1) * Time.timeScale;
 			total += (focusLot.lotLvl * UpgradeDefs.GetVar(UpgradeVar.PowerEarnAmt) * Time.timeScale);
 
-			var emp = wer + "\n<color=#555555>总收入：</color> " + Hud.PreSufStr(total) + "<color=#555555>" + Hud.NumSuffix(total, false) + "/秒</color>";
+			var statsStr = perLotStr + "\n<color=#555555>总收入：</color> " + Hud.PreSufStr(total) + "<color=#555555>" + Hud.NumSuffix(total, false) + "/秒</color>";
 
                 double income = City.PowerEarningPerLot(0) * Time.timeScale;
                 double nextIncome = City.PowerEarningPerLot(1) * Time.timeScale;
 
-			emp += "\n\n<color=#555555>风力电厂岁人口增加自动扩大！";
-			return emp;
+			statsStr += "\n\n<color=#555555>风力电厂岁人口增加自动扩大！";
+			return statsStr;
 
 		} else if (focusLot.type == ZoneType.Bank) {
             buildingLevelText.text = "等级" + focusLot.lotLvl.ToString();

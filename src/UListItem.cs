@@ -182,14 +182,14 @@ public class UListItem : MonoBehaviour
 		//update the desc label (assuming there is some starting amt default)
 		string descStr = (string)def["desc" + City.WorldNum()];
 		// [amt] becomes count times dispDelta, for example count 3 with dispDelta 5 gives "15".
-		string tmpStr = descStr.Replace("[amt]",
+		string filledDesc = descStr.Replace("[amt]",
 			(count * dispDelta).ToString("n0"));
 
 		if((string)def["id"] == "ab11")
 		{
 			if(count > 0)
 			{
-				tmpStr = descStr.Replace("[amt]",
+				filledDesc = descStr.Replace("[amt]",
 					(11 - (count * dispDelta)).ToString("n0"));
 				btnText.text = (string)def["btn"];
 			}else
@@ -198,7 +198,7 @@ public class UListItem : MonoBehaviour
 			}
 		}
 
-		uDesc.text = tmpStr;
+		uDesc.text = filledDesc;
 
 		//if everything has been purchased.... show empty "Sold out"
 		if(count == max)
@@ -228,7 +228,7 @@ public class UListItem : MonoBehaviour
 		}
 
 		//scale the progress bg
-		uProg.rectTransform.anchorMax = new Vector2((float)((float)count/(float)max), 1);
+		uProg.rectTransform.anchorMax = new Vector2((float)count/max, 1);
 	}
 
 	//causes the purchase to be processed...
@@ -254,7 +254,7 @@ public class UListItem : MonoBehaviour
 
 				UpgradeDefs.uCounts[id] = count;
 
-				UpgradeDefs.IncVar(uVar, (double)varDelta);
+				UpgradeDefs.IncVar(uVar, varDelta);
 				UpdateVarLbls();
 
 				if(MissionDefs.CurMissionType() == MissionType.UpgradesMade)
