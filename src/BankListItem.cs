@@ -28,7 +28,7 @@ public class BankListItem : MonoBehaviour {
 	public void Populate(int listIndex)
 	{
 		index = listIndex;
-		int num = index+1;
+		int cityNum = index+1;
 		uTitle.text = City.cityNames[index] + " 支行";
 		
 		
@@ -36,18 +36,18 @@ public class BankListItem : MonoBehaviour {
 		
 		
 
-		Sprite iconSprite = Resources.Load<Sprite>("Sprites/city" + num);	
+		Sprite iconSprite = Resources.Load<Sprite>("Sprites/city" + cityNum);	
 			
 		uIcon.overrideSprite = iconSprite;
 	}
 	
 	private void UpdateLabels()
 	{
-		int num = index+1;
+		int cityNum = index+1;
 		
 		// Cities with no stored past earn rate show zero profit; the rate is keyed by 1-based city
 		// number as a string.
-		double profitRate = City.RegionalBranchProfitRate() * (Player.pastEarnRates.ContainsKey(num.ToString()) ? Player.pastEarnRates[num.ToString()] : 0);
+		double profitRate = City.RegionalBranchProfitRate() * (Player.pastEarnRates.ContainsKey(cityNum.ToString()) ? Player.pastEarnRates[cityNum.ToString()] : 0);
 		profitRate *= Time.timeScale;
 		
 		uDesc.text = "<b>支行利润：   " + 

@@ -11,9 +11,9 @@ public static class BoatDefs
 	
 	static BoatDefs()
 	{		
-		List<DSO> tempLots = new List<DSO>();
+		List<DSO> tempInfos = new List<DSO>();
 		
-		tempLots.Add(new DSO { 
+		tempInfos.Add(new DSO { 
 			{ "fab0", "boat005" }, 
 			{ "icon0", "boat005" },
 			{ "name0", "Sail Boat" },
@@ -33,7 +33,7 @@ public static class BoatDefs
 			{ "desc2", "风往哪吹？" }		
 		});
 				
-		tempLots.Add(new DSO { 
+		tempInfos.Add(new DSO { 
 			{ "fab0", "boat001" }, 
 			{ "icon0", "boat001" },
 			{ "name0", "渔船" },
@@ -53,7 +53,7 @@ public static class BoatDefs
 			{ "desc2", "捕鱼全看手艺" },
 		});
 		
-		tempLots.Add(new DSO { 			
+		tempInfos.Add(new DSO { 			
 			{ "fab0", "boat002" }, 
 			{ "icon0", "boat002" },
 			{ "name0", "游艇" },
@@ -73,7 +73,7 @@ public static class BoatDefs
 			{ "desc2", "钱买不来幸福，但能买来游艇。" }			
 			});
 		
-		tempLots.Add(new DSO { 			
+		tempInfos.Add(new DSO { 			
 			{ "fab0", "boat003" }, 
 			{ "icon0", "boat003" },
 			{ "name0", "游轮" },
@@ -93,7 +93,7 @@ public static class BoatDefs
 			{ "desc2", "旅行第一，减肥先放放。" }
 			});
 		
-		tempLots.Add(new DSO { 			
+		tempInfos.Add(new DSO { 			
 			{ "fab0", "boat004" }, 
 			{ "icon0", "boat004" },
 			{ "name0", "货轮" },
@@ -114,7 +114,7 @@ public static class BoatDefs
 			});
 		
 		
-		infos = tempLots;
+		infos = tempInfos;
 		
 		
 	}

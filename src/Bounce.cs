@@ -18,7 +18,7 @@ public class Bounce : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
     // Scaled by frame time so speed is units per second.
-    float curSpeed = speed * Time.deltaTime;
+    float step = speed * Time.deltaTime;
     
     if (currentPoint == null) {
       currentPoint = PointA;
@@ -32,6 +32,6 @@ public class Bounce : MonoBehaviour {
       }
     }
 
-    transform.position = Vector3.MoveTowards(transform.position, currentPoint.position, curSpeed);
+    transform.position = Vector3.MoveTowards(transform.position, currentPoint.position, step);
   }
 }

@@ -23,23 +23,23 @@ public class CarList : MonoBehaviour
 		// The placeholder row must go immediately; a deferred Destroy would leave it counted in
 		// the layout while real rows are added.
 		UnityEngine.Object.DestroyImmediate(ContentGO.GetComponentInChildren<CarListItem>().gameObject);
-		UnityEngine.Object original = Resources.Load("Prefabs/CarListItemFab");
-		GameObject gameObject = null;
+		UnityEngine.Object fab = Resources.Load("Prefabs/CarListItemFab");
+		GameObject item = null;
 		for (int i = 0; i < CarDefs.infos.Count; i++)
 		{
 			DSO dso = CarDefs.infos[i];
-			gameObject = (UnityEngine.Object.Instantiate(original) as GameObject);
-			gameObject.GetComponent<CarListItem>().Populate(dso, i);
-			gameObject.transform.SetParent(ContentGO.transform, worldPositionStays: false);
+			item = (UnityEngine.Object.Instantiate(fab) as GameObject);
+			item.GetComponent<CarListItem>().Populate(dso, i);
+			item.transform.SetParent(ContentGO.transform, worldPositionStays: false);
 		}
 		// Null only when CarDefs.infos is empty; then the content size is left unchanged.
-		if (gameObject != null)
+		if (item != null)
 		{
 			// Row pitch = height + spacing, e.g. 100 + 10 = 110; for 21 rows the height is 110*21
 			// - 10 = 2300, dropping the spacing after the last row.
-			float num = gameObject.GetComponent<LayoutElement>().preferredHeight + ContentGO.GetComponent<VerticalLayoutGroup>().spacing;
-			Debug.Log("itemHeight: " + num);
-			ContentGO.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num * CarDefs.infos.Count - ContentGO.GetComponent<VerticalLayoutGroup>().spacing);
+			float itemHeight = item.GetComponent<LayoutElement>().preferredHeight + ContentGO.GetComponent<VerticalLayoutGroup>().spacing;
+			Debug.Log("itemHeight: " + itemHeight);
+			ContentGO.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, itemHeight * CarDefs.infos.Count - ContentGO.GetComponent<VerticalLayoutGroup>().spacing);
 		}
 	}
 
@@ -47,8 +47,8 @@ public class CarList : MonoBehaviour
 	{
 		// Scaled by Time.timeScale so the shown per-second income follows game speed; zero while
 		// paused.
-		double num = (double)(City.carsUnlocked * UpgradeDefs.GetVar(UpgradeVar.CarEarnAmt)) * (1.0 + UpgradeDefs.GetVar(UpgradeVar.CarEarnMult)) * (1.0 + UpgradeDefs.GetVar(UpgradeVar.VehicleEarnMult)) * (double)Time.timeScale;
-		TitleText.text = "激活车辆：" + City.instance.roadCars.Count + "\n<size=-10><color=#777777>收入+ <sprite=1>" + Hud.PreSufStr(num) + Hud.NumSuffix(num) + "/秒";
+		double earn = City.carsUnlocked * UpgradeDefs.GetVar(UpgradeVar.CarEarnAmt) * (1.0 + UpgradeDefs.GetVar(UpgradeVar.CarEarnMult)) * (1.0 + UpgradeDefs.GetVar(UpgradeVar.VehicleEarnMult)) * Time.timeScale;
+		TitleText.text = "激活车辆：" + City.instance.roadCars.Count + "\n<size=-10><color=#777777>收入+ <sprite=1>" + Hud.PreSufStr(earn) + Hud.NumSuffix(earn) + "/秒";
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			CloseTapped();

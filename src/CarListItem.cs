@@ -41,8 +41,7 @@ public class CarListItem : MonoBehaviour
 		def = uDef;
 		uTitle.text = (string)def["name"];
 		uDesc.text = (def["desc"] as string);
-		Sprite overrideSprite = Resources.Load<Sprite>("Sprites/" + (string)def["icon"]);
-		uIcon.overrideSprite = overrideSprite;
+		uIcon.overrideSprite = Resources.Load<Sprite>("Sprites/" + (string)def["icon"]);
 		UpdateVarLbls();
 		SetOpacity();
 	}
@@ -74,8 +73,8 @@ public class CarListItem : MonoBehaviour
 		}
 		else
 		{
-			double num = City.CarCost(index);
-			btnCost.text = "<sprite=1>" + Hud.PreSufStr(num) + Hud.NumSuffix(num);
+			double cost = City.CarCost(index);
+			btnCost.text = "<sprite=1>" + Hud.PreSufStr(cost) + Hud.NumSuffix(cost);
 		}
 	}
 

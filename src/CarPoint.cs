@@ -51,23 +51,23 @@ public class CarPoint : MonoBehaviour
 	/// </summary>
 	public Vector3 vectorFromDir(Direction d)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 vector = Vector3.zero;
 		switch (d)
 		{
 		case Direction.North:
-			zero = Vector3.forward;
+			vector = Vector3.forward;
 			break;
 		case Direction.South:
-			zero = Vector3.back;
+			vector = Vector3.back;
 			break;
 		case Direction.East:
-			zero = Vector3.right;
+			vector = Vector3.right;
 			break;
 		case Direction.West:
-			zero = Vector3.left;
+			vector = Vector3.left;
 			break;
 		}
-		return zero;
+		return vector;
 	}
 
 	private void OnDrawGizmos()

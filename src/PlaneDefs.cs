@@ -12,9 +12,9 @@ public static class PlaneDefs
 
 	static PlaneDefs()
 	{
-		List<DSO> tempLots = new List<DSO>();
+		List<DSO> tempInfos = new List<DSO>();
 
-		tempLots.Add(new DSO {
+		tempInfos.Add(new DSO {
 			{ "fab0", "plane001" },
 			{ "icon0", "plane001" },
 			{ "name0", "螺旋桨飞机" },
@@ -34,7 +34,7 @@ public static class PlaneDefs
 			{ "desc2", "慢是慢了点，风景好啊。" }
 		});
 
-		tempLots.Add(new DSO {
+		tempInfos.Add(new DSO {
 			{ "fab0", "plane002" },
 			{ "icon0", "plane002" },
 			{ "name0", "水上飞机" },
@@ -54,7 +54,7 @@ public static class PlaneDefs
 			{ "desc2", "有水的地方就能降落。" }
 		});
 
-		tempLots.Add(new DSO {
+		tempInfos.Add(new DSO {
 			{ "fab0", "plane003" },
 			{ "icon0", "plane003" },
 			{ "name0", "私人飞机" },
@@ -74,7 +74,7 @@ public static class PlaneDefs
 			{ "desc2", "头等舱就是整架飞机。" }
 		});
 
-		tempLots.Add(new DSO {
+		tempInfos.Add(new DSO {
 			{ "fab0", "plane004" },
 			{ "icon0", "plane004" },
 			{ "name0", "客机" },
@@ -94,7 +94,7 @@ public static class PlaneDefs
 			{ "desc2", "请系好安全带。" }
 		});
 
-		tempLots.Add(new DSO {
+		tempInfos.Add(new DSO {
 			{ "fab0", "plane005" },
 			{ "icon0", "plane005" },
 			{ "name0", "货运飞机" },
@@ -114,6 +114,6 @@ public static class PlaneDefs
 			{ "desc2", "您的快递正在天上飞。" }
 		});
 
-		infos = tempLots;
+		infos = tempInfos;
 	}
 }

@@ -14,9 +14,9 @@ public class RXCircle {
 	/// circles count.
 	/// </summary>
 	public bool CheckIntersectWithCircle( RXCircle circle ){
-		Vector2 a = circle.center - this.center;
-		float h = (circle.radius+radius)*(circle.radius+radius);
-		return a.sqrMagnitude <= h;
+		Vector2 delta = circle.center - this.center;
+		float radiusSumSquared = (circle.radius+radius)*(circle.radius+radius);
+		return delta.sqrMagnitude <= radiusSumSquared;
 	}
 	
 	public Vector2 center;
