@@ -7,7 +7,7 @@ using UnityEngine;
 public class AnimTest : MonoBehaviour {
 	private long lastInstantiate;
 	
-	private GameObject lastCrane;
+	private GameObject lastModel;
 	
 	public Lot theLot = null;
 	
@@ -27,32 +27,32 @@ public class AnimTest : MonoBehaviour {
 	
 	void LoadFab()
 	{
-		if (lastCrane != null)
+		if (lastModel != null)
 		{
-			DestroyImmediate(lastCrane);
+			DestroyImmediate(lastModel);
 		}
 		
-		lastCrane = Instantiate(Resources.Load("Prefabs/power001")) as GameObject;;		
+		lastModel = Instantiate(Resources.Load("Prefabs/power001")) as GameObject;;		
 		lastInstantiate = System.DateTime.Now.Ticks;
-		lastCrane.transform.SetParent(theLot.transform,false);
-		lastCrane.transform.localPosition = new Vector3(0,-1,0);
+		lastModel.transform.SetParent(theLot.transform,false);
+		lastModel.transform.localPosition = new Vector3(0,-1,0);
 		
 				
-		lastCrane.name = lastCrane.name.Replace("(Clone)",string.Empty);
+		lastModel.name = lastModel.name.Replace("(Clone)",string.Empty);
 		
 		// Only meshes 8 units tall or more cast shadows.
-		if (lastCrane.GetComponentInChildren<MeshRenderer>().bounds.size.y < 8)
-			lastCrane.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+		if (lastModel.GetComponentInChildren<MeshRenderer>().bounds.size.y < 8)
+			lastModel.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 		else						
-			lastCrane.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
+			lastModel.GetComponentInChildren<MeshRenderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
 				
 		Material defMat = Resources.Load("Materials/default") as Material;
 		
-		lastCrane.GetComponentInChildren<MeshRenderer>().sharedMaterial = defMat;
+		lastModel.GetComponentInChildren<MeshRenderer>().sharedMaterial = defMat;
 		
 		
 				
-		Transform[] transforms = lastCrane.GetComponentsInChildren<Transform>(true);
+		Transform[] transforms = lastModel.GetComponentsInChildren<Transform>(true);
 		foreach (Transform t in transforms) {
 			t.gameObject.layer = LayerMask.NameToLayer("MoneyShot");
 		}

@@ -54,28 +54,28 @@ public class BCSyncItems : MonoBehaviour {
 				else
 				{							
 					// Throws on a non-integer amount, which stops the rest of the batch.
-					int num = int.Parse(tag[1]);
+					int amount = int.Parse(tag[1]);
 						
-					string str = "VelreBex sent you " + num.ToString("n0") + " ";
+					string str = "VelreBex sent you " + amount.ToString("n0") + " ";
 					
-					string ns;
+					string msg;
 					
 					if (tag[0] == "k")
 					{
-						ns = (num == 1 ? str + "Key" : str + "Keys");
+						msg = (amount == 1 ? str + "Key" : str + "Keys");
 						// Gifts are credited only when the dialog button calls back, with the
 						// amount passed through the dialog data.
-						NavController.ShowDialog(string.Empty,ns,string.Empty,"OK",keysDlg, num);
+						NavController.ShowDialog(string.Empty,msg,string.Empty,"OK",keysDlg, amount);
 					}
 					else if (tag[0] == "b")
 					{
 						str += "Bux";
-						NavController.ShowDialog(string.Empty,str,string.Empty,"OK",buxDlg, num);
+						NavController.ShowDialog(string.Empty,str,string.Empty,"OK",buxDlg, amount);
 					}
 					else if (tag[0] == "c")
 					{
-						ns = (num == 1 ? str + "Coin" : str + "Coins");
-						NavController.ShowDialog(string.Empty,ns,string.Empty,"OK",coinsDlg, num);
+						msg = (amount == 1 ? str + "Coin" : str + "Coins");
+						NavController.ShowDialog(string.Empty,msg,string.Empty,"OK",coinsDlg, amount);
 					}
 				}
 			}			
@@ -84,22 +84,22 @@ public class BCSyncItems : MonoBehaviour {
 	
 	public void keysDlg(int btnIdx, DlgStub dlg)
 	{
-		int tempid = (int)dlg.data;
-		Player.keys += tempid;
+		int amount = (int)dlg.data;
+		Player.keys += amount;
 		Player.Save();
 	}
 	
 	public void buxDlg(int btnIdx, DlgStub dlg)
 	{
-		int tempid = (int)dlg.data;
-		Player.bux += tempid;
+		int amount = (int)dlg.data;
+		Player.bux += amount;
 		Player.Save();
 	}
 	
 	public void coinsDlg(int btnIdx, DlgStub dlg)
 	{
-		int tempid = (int)dlg.data;
-		Player.coins += tempid;
+		int amount = (int)dlg.data;
+		Player.coins += amount;
 		Player.Save();
 	}
 }

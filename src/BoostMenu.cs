@@ -42,10 +42,10 @@ public class BoostMenu : MonoBehaviour {
     // Double time can be started only when no boost is running and the infinite boost is off.
     doubleTimeButton.interactable = !Player.infinite && Player.boostLeft <= 0;
     // Preview of earnings: earnRate per second times minutes times 60.
-    double tempVal = Player.earnRate * ff1Duration * 60d;
-    ff1Button.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text = "快进\n<size=-8><color=#666666>" + ff1Duration.ToString ("n0") + "分钟: + <sprite=1>" + Hud.PreSufStr(tempVal) + Hud.NumSuffix(tempVal, false) + "</color>\n<sprite=2> " + ff1Cost.ToString ("n0");
-    tempVal = Player.earnRate * ff2Duration * 60d;
-    ff2Button.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "快进\n<size=-8><color=#666666>" + ff2Duration.ToString ("n0") + "分钟: + <sprite=1>" + Hud.PreSufStr(tempVal) + Hud.NumSuffix(tempVal, false) + "</color>\n<sprite=2> " + ff2Cost.ToString ("n0");
+    double earnings = Player.earnRate * ff1Duration * 60d;
+    ff1Button.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text = "快进\n<size=-8><color=#666666>" + ff1Duration.ToString ("n0") + "分钟: + <sprite=1>" + Hud.PreSufStr(earnings) + Hud.NumSuffix(earnings, false) + "</color>\n<sprite=2> " + ff1Cost.ToString ("n0");
+    earnings = Player.earnRate * ff2Duration * 60d;
+    ff2Button.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "快进\n<size=-8><color=#666666>" + ff2Duration.ToString ("n0") + "分钟: + <sprite=1>" + Hud.PreSufStr(earnings) + Hud.NumSuffix(earnings, false) + "</color>\n<sprite=2> " + ff2Cost.ToString ("n0");
     // Bux are rounded before comparing, so a balance just below the cost by a fraction still
     // enables the button.
     ff1Button.interactable = Mathf.Round((float)Player.bux) >= ff1Cost;

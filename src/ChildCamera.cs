@@ -63,14 +63,14 @@ public class ChildCamera : MonoBehaviour
 		{
 			farDist = farPlane.GetDistanceToPoint(TouchCamera.ScreenTopXZ() + new Vector3(0f, -300f, 0f));
 			thisCam.farClipPlane -= farDist;
-			Vector3 vector = TouchCamera.ScreenBotXZ();
+			Vector3 screenBot = TouchCamera.ScreenBotXZ();
 			// A zero bottom point is treated as no hit and replaced by the city's minimum scroll
 			// position.
-			if (vector == Vector3.zero && City.instance != null)
+			if (screenBot == Vector3.zero && City.instance != null)
 			{
-				vector = City.instance.minScroll;
+				screenBot = City.instance.minScroll;
 			}
-			nearDist = nearPlane.GetDistanceToPoint(vector + new Vector3(0f, 600f, 0f));
+			nearDist = nearPlane.GetDistanceToPoint(screenBot + new Vector3(0f, 600f, 0f));
 			thisCam.nearClipPlane += nearDist;
 		}
 		if (Hud.instance.showingMenu != null)

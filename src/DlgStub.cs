@@ -15,7 +15,7 @@ public class DlgStub
 	public object data;
 	public event Action<int, DlgStub> onSelection;
 
-	public DlgStub(string title, string body, string leftOption, string rightOption, Action<int, DlgStub> onSelect, object data, string mPath)
+	public DlgStub(string title, string body, string leftOption, string rightOption, Action<int, DlgStub> onSelect, object data, string modelPath)
 	{
 		this.title = title;
 		this.body = body;
@@ -26,7 +26,7 @@ public class DlgStub
 
 		this.data = data;
 
-        this.modelPath = mPath;
+        this.modelPath = modelPath;
 	}
 
 	public void InvokeSelection(int btnIndex)

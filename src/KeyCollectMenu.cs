@@ -17,11 +17,11 @@ public class KeyCollectMenu : MonoBehaviour
 		   
 	
 	void Awake() {
-		string d = description.text;
+		string desc = description.text;
 		// Both placeholders show the total keys ever held, spent plus unspent.
-		d = d.Replace("[kspent]", (Player.keysSpent + Player.keys).ToString("n0"));
-		d = d.Replace("[TEB]", (Player.keysSpent + Player.keys).ToString("n0"));
-		description.text = d;
+		desc = desc.Replace("[kspent]", (Player.keysSpent + Player.keys).ToString("n0"));
+		desc = desc.Replace("[TEB]", (Player.keysSpent + Player.keys).ToString("n0"));
+		description.text = desc;
 		collectBtnLbl.text = "<sprite=5>+" + City.instance.KeysEarned().ToString("n0");
 	}
 	

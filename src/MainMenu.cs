@@ -25,9 +25,9 @@ public class MainMenu : MonoBehaviour {
 
 		var cloudLbl = transform.Find("CloudButton/CloudButtonLbl");
 		if ( cloudLbl != null ) {
-			var cloudLbl0 = cloudLbl.GetComponent<TextMeshProUGUI>();
-			if(cloudLbl0 != null) {
-				cloudLbl0.text = "";
+			var cloudLblText = cloudLbl.GetComponent<TextMeshProUGUI>();
+			if(cloudLblText != null) {
+				cloudLblText.text = "";
 			}
 		}
 	}

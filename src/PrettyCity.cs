@@ -60,10 +60,10 @@ public class PrettyCity : MonoBehaviour {
 				Player.boostLeft = 6000000000;
 				desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 				capturePath = desktopPath + Path.DirectorySeparatorChar + folder;
-				int fNmInx = 0;
+				int folderNum = 0;
 				while(Directory.Exists(capturePath)) {
-					fNmInx++;
-					capturePath = desktopPath + Path.DirectorySeparatorChar + folder + fNmInx;
+					folderNum++;
+					capturePath = desktopPath + Path.DirectorySeparatorChar + folder + folderNum;
 				}
 				Directory.CreateDirectory(capturePath);
 				// A fixed capture rate advances game time by exactly 1/frameRate per frame,
