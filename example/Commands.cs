@@ -379,7 +379,7 @@ public class Commands
 			Camera cam = c as Camera;
 			Behaviour b = c as Behaviour;
 			Renderer r = c as Renderer;
-			Graphic img = c as Graphic;
+			Graphic graphic = c as Graphic;
 			if (cam != null)
 			{
 				Plane ground = new Plane(Vector3.up, Vector3.zero);
@@ -395,8 +395,8 @@ public class Commands
 						values += " " + kv.Key + "=" + (kv.Value is float ? ((float)kv.Value).ToString("0.##") : kv.Value);
 				o.AppendLine("  " + c.GetType().Name + (r.enabled ? "" : " (disabled)") + (r.sharedMaterial != null ? ": " + r.sharedMaterial.name + values : string.Empty));
 			}
-			else if (img != null)
-				o.AppendLine("  " + c.GetType().Name + ": color " + img.color + (img is TMP_Text ? " \"" + ((TMP_Text)img).text + "\"" : string.Empty));
+			else if (graphic != null)
+				o.AppendLine("  " + c.GetType().Name + ": color " + graphic.color + (graphic is TMP_Text ? " \"" + ((TMP_Text)graphic).text + "\"" : string.Empty));
 			else if (b != null)
 				o.AppendLine("  " + c.GetType().Name + (b.enabled ? "" : " (disabled)"));
 		}

@@ -86,7 +86,7 @@ public static class Scene
 	/// <summary>"HUD Canvas": the Hud and one UI object per field, named as the scene names the ones Hud finds by path.</summary>
 	static GameObject Hud()
 	{
-		GameObject hud = Blank.Ui("HUD Canvas", typeof(Hud), h => {
+		return Blank.Ui("HUD Canvas", typeof(Hud), h => {
 			h.AddComponent<Canvas>();
 			Rename(h, "levelButton", "Level Button");
 			Rename(h, "keyButton", "Key Button");
@@ -131,7 +131,6 @@ public static class Scene
 			// The build button takes the press as a pointer down and up on its BuildButton.
 			Blank.Listen(h, "Build Button", "BuildButtonTapped", () => { bb.OnButtonDown(); bb.OnButtonUp(); });
 		}, "showingMenu");
-		return hud;
 	}
 
 	static void Rename(GameObject root, string field, string name)

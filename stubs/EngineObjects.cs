@@ -228,9 +228,9 @@ namespace UnityEngine
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components) {
 			this.name = name;
-			Type tt = typeof(Transform);
-			foreach (Type t in components) if (typeof(Transform).IsAssignableFrom(t)) tt = t;
-			m_Transform = (Transform)Activator.CreateInstance(tt, true);
+			Type transformType = typeof(Transform);
+			foreach (Type t in components) if (typeof(Transform).IsAssignableFrom(t)) transformType = t;
+			m_Transform = (Transform)Activator.CreateInstance(transformType, true);
 			m_Transform.m_GameObject = this;
 			m_Components.Add(m_Transform);
 			Scene.objects.Add(this);

@@ -1,4 +1,4 @@
-// The jobs that run through the game's own managers (NBSoundManager, NBAdManager,
+// What runs through the game's own managers (NBSoundManager, NBAdManager,
 // NBNotificationManager, NBSocial, NBUnityIAPManager), from the start, and the rules they add.
 using System;
 using System.Linq;
