@@ -19,7 +19,7 @@ public class BCSyncItems : MonoBehaviour {
 	
 	public void Start() {
 	    NBSyncItems.Init();
-	    NBSyncItems.SignalSyncItemsRecieved += HandleSyncItems;
+	    NBSyncItems.SignalSyncItemsReceived += HandleSyncItems;
 		NBSyncItems.getSyncItems();
 	}
 	

@@ -128,7 +128,7 @@ public class NBSync : MonoBehaviour {
 			getSaveIfNeeded();
 	}
 	
-	public static bool shouldCheckIfSocalSave() {
+	public static bool shouldCheckIfSocialSave() {
 		string socialID = NBSocial.socialID;
 		return socialID != null && PlayerPrefs.GetString(_socialKey) != socialID;
 	}

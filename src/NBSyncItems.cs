@@ -13,13 +13,13 @@ public class NBSyncItem {
 
 /// <summary>
 /// Fetches the player's gifts from the game server; each is handed over once, through
-/// SignalSyncItemsRecieved on a later frame.
+/// SignalSyncItemsReceived on a later frame.
 /// </summary>
 public class NBSyncItems {
-	public static event Action<List<NBSyncItem>> SignalSyncItemsRecieved;
+	public static event Action<List<NBSyncItem>> SignalSyncItemsReceived;
 	
 	public static void Init() {
-		SignalSyncItemsRecieved = null;
+		SignalSyncItemsReceived = null;
 	}
 	
 	public static void getSyncItems() {
@@ -33,8 +33,8 @@ public class NBSyncItems {
 			items.Add(new NBSyncItem { itemStr = gift.itemStr, itemFrom = gift.itemFrom });
 		}
 		NBSync.Later(() => {
-			if(SignalSyncItemsRecieved != null)
-				SignalSyncItemsRecieved(items);
+			if(SignalSyncItemsReceived != null)
+				SignalSyncItemsReceived(items);
 		});
 	}
 }

@@ -195,7 +195,7 @@ public class SpecialBuildingFocus : MonoBehaviour {
 
 		if (focusLot.type == ZoneType.Power) {
             var perLotStr = "<color=#555555>每个建筑收入：</color> " + Hud.PreSufStr(City.PowerEarningPerLot(0) * Time.timeScale) + "<color=#555555>" + Hud.NumSuffix(City.PowerEarningPerLot(0) * Time.timeScale, false) + "/秒</color>";
-			double total = City.PowerEarntingForTime(1) * Time.timeScale;
+			double total = City.PowerEarningForTime(1) * Time.timeScale;
 			total += (focusLot.lotLvl * UpgradeDefs.GetVar(UpgradeVar.PowerEarnAmt) * Time.timeScale);
 
 			var statsStr = perLotStr + "\n<color=#555555>总收入：</color> " + Hud.PreSufStr(total) + "<color=#555555>" + Hud.NumSuffix(total, false) + "/秒</color>";

@@ -506,7 +506,7 @@ public class City : MonoBehaviour {
 
 	public void HandleSocialAuth(bool success){
 		if(success){
-			if(NBSync.shouldCheckIfSocalSave()){
+			if(NBSync.shouldCheckIfSocialSave()){
 				NBSync.checkIfSocialHasSave(delegate(bool suc, string pID, string pSave) {
 					if(suc)
 					{
@@ -1099,7 +1099,7 @@ public class City : MonoBehaviour {
             * (1+UpgradeDefs.GetVar(UpgradeVar.EpicPowerLotMult));
 	}
 
-    public static double PowerEarntingForTime(double seconds)
+    public static double PowerEarningForTime(double seconds)
     {
         return seconds *  PowerEarningPerLot(0) * (instance.smallLotsOwned+instance.largeLotsOwned);
     }
@@ -1616,7 +1616,7 @@ public class City : MonoBehaviour {
 		if (powerLot != null)
 		{
 			total+= powerLot.lotLvl*UpgradeDefs.GetVar(UpgradeVar.PowerEarnAmt)*seconds;
-			total+= PowerEarntingForTime(seconds);
+			total+= PowerEarningForTime(seconds);
 		}
 		// Every key, held or spent, adds 1%: 50 keys raise earnings by 50%.
 		total+=total*(Player.keysSpent+Player.keys)/100;
